@@ -1,0 +1,43 @@
+namespace eAIWeb.Sys {
+    public partial class SystemSetting {
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.UpdatePanel UpdatePanel1;
+        protected global::System.Web.UI.WebControls.Label lbltital;
+        protected global::System.Web.UI.WebControls.Label lblWebSystemTital;
+        protected global::System.Web.UI.WebControls.TextBox txtWebSystemTital;
+        protected global::System.Web.UI.WebControls.Label lblSysVersion;
+        protected global::System.Web.UI.WebControls.TextBox txtSysVersion;
+        protected global::System.Web.UI.WebControls.Label lblWebSystemMail;
+        protected global::System.Web.UI.WebControls.TextBox txtWebSystemMail;
+        protected global::System.Web.UI.WebControls.Label lblSystemMail;
+        protected global::System.Web.UI.WebControls.TextBox txtSystemMail;
+        protected global::System.Web.UI.WebControls.Label lblSMTP;
+        protected global::System.Web.UI.WebControls.TextBox txtSMTP;
+        protected global::System.Web.UI.WebControls.Label lblEnableAuth;
+        protected global::System.Web.UI.WebControls.CheckBox cbEnableAuth;
+        protected global::System.Web.UI.WebControls.Label lblMailUser;
+        protected global::System.Web.UI.WebControls.TextBox txtMailUser;
+        protected global::System.Web.UI.WebControls.Label lblMailPWD;
+        protected global::System.Web.UI.WebControls.TextBox txtMailPWD;
+        protected global::System.Web.UI.WebControls.Label lblDataPrem;
+        protected global::System.Web.UI.WebControls.CheckBox cbDataPrem;
+        protected global::System.Web.UI.WebControls.Label lblEndTime;
+        protected global::System.Web.UI.WebControls.TextBox txtEndTime;
+        protected global::System.Web.UI.WebControls.Label Label5;
+        protected global::System.Web.UI.WebControls.Label Label2;
+        protected global::System.Web.UI.WebControls.TextBox txtADDomain;
+        protected global::System.Web.UI.WebControls.Label Label3;
+        protected global::System.Web.UI.WebControls.TextBox txtADAccount;
+        protected global::System.Web.UI.WebControls.Label Label4;
+        protected global::System.Web.UI.WebControls.TextBox txtADPWD;
+        protected global::System.Web.UI.WebControls.Button btnAD;
+        protected global::System.Web.UI.WebControls.Button btnSave;
+        protected global::System.Web.UI.WebControls.Label lblMsg;
+        protected global::System.Web.UI.WebControls.Label lblNotExist;
+        protected global::System.Web.UI.WebControls.Label lblSuccess;
+        protected global::System.Web.UI.WebControls.Label lblERRor;
+        protected global::System.Web.UI.WebControls.Label lblADErr;
+        protected global::System.Web.UI.WebControls.Label lblADSuccess;
+        protected global::System.Web.UI.WebControls.Label lblADParameterIsBlank;
+    }
+}

@@ -1,0 +1,40 @@
+namespace eAIWeb.Sys {
+    public partial class sysRole {
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.UpdatePanel UpdatePanel1;
+        protected global::System.Web.UI.WebControls.Button btnUp;
+        protected global::System.Web.UI.WebControls.Button btnDown;
+        protected global::System.Web.UI.WebControls.TreeView TreeRole;
+        protected global::System.Web.UI.WebControls.Button btnAdd;
+        protected global::System.Web.UI.WebControls.Button btnEdit;
+        protected global::System.Web.UI.WebControls.Button btnDel;
+        protected global::System.Web.UI.WebControls.Label lblRole_ID;
+        protected global::System.Web.UI.WebControls.TextBox txtRole_ID;
+        protected global::System.Web.UI.WebControls.Label lblRole_Name;
+        protected global::System.Web.UI.WebControls.TextBox txtRole_Name;
+        protected global::System.Web.UI.WebControls.Label lblParent_Group_ID;
+        protected global::System.Web.UI.WebControls.DropDownList ddlParent_Role_ID;
+        protected global::System.Web.UI.WebControls.Label lblSeq;
+        protected global::System.Web.UI.WebControls.TextBox txtSeq;
+        protected global::System.Web.UI.WebControls.Label lblRole_Depiction;
+        protected global::System.Web.UI.WebControls.TextBox txtRole_Depiction;
+        protected global::System.Web.UI.WebControls.Label lblGroupPrem;
+        protected global::System.Web.UI.WebControls.TreeView TreeView1;
+        protected global::System.Web.UI.WebControls.Button btnSave;
+        protected global::System.Web.UI.WebControls.Button btnCancel;
+        protected global::System.Web.UI.WebControls.Label lblmsg;
+        protected global::System.Web.UI.WebControls.Label lblgetnodeerr;
+        protected global::System.Web.UI.WebControls.Label lblNodel;
+        protected global::System.Web.UI.WebControls.Label lblrooterr;
+        protected global::System.Web.UI.WebControls.Label lblrootdelerr;
+        protected global::System.Web.UI.WebControls.Label lblEdit;
+        protected global::System.Web.UI.WebControls.Label lblAdd;
+        protected global::System.Web.UI.WebControls.Label lbldelmsg;
+        protected global::System.Web.UI.WebControls.Label lblRoleMsg;
+        protected global::System.Web.UI.WebControls.Label lblcheckName;
+        protected global::System.Web.UI.WebControls.Label lblRoleAdd;
+        protected global::System.Web.UI.WebControls.Label lblRoleEdit;
+        protected global::System.Web.UI.WebControls.Label lblnamenull;
+        protected global::System.Web.UI.WebControls.Label lblRoot;
+    }
+}

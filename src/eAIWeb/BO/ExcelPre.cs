@@ -33,7 +33,7 @@ namespace eAIWeb.BO
                 {
                     if (row.GetCell(j) != null)
                     {
-                        if (row.GetCell(j).CellType == CellType.FORMULA)
+                        if (row.GetCell(j).CellType == CellType.Formula)
                         {
                             dataRow[j] = row.GetCell(j).NumericCellValue;
                         }
@@ -77,7 +77,7 @@ namespace eAIWeb.BO
                 {
                     if (row.GetCell(j) != null)
                     {
-                        if (row.GetCell(j).CellType == CellType.FORMULA)
+                        if (row.GetCell(j).CellType == CellType.Formula)
                         {
                             dataRow[j] = row.GetCell(j).NumericCellValue;
                         }
@@ -160,20 +160,20 @@ namespace eAIWeb.BO
             #region cellStyle
             
             HSSFCellStyle styleHeader = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-            styleHeader.Alignment = HorizontalAlignment.CENTER;
-            styleHeader.BorderBottom = BorderStyle.THIN;
-            styleHeader.BorderLeft = BorderStyle.THIN;
-            styleHeader.BorderRight = BorderStyle.THIN;
-            styleHeader.BorderTop = BorderStyle.THIN;
-            styleHeader.FillForegroundColor = HSSFColor.GREY_25_PERCENT.index;
-            styleHeader.FillPattern = FillPatternType.SOLID_FOREGROUND;
+            styleHeader.Alignment = HorizontalAlignment.Center;
+            styleHeader.BorderBottom = BorderStyle.Thin;
+            styleHeader.BorderLeft = BorderStyle.Thin;
+            styleHeader.BorderRight = BorderStyle.Thin;
+            styleHeader.BorderTop = BorderStyle.Thin;
+            styleHeader.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleHeader.FillPattern = FillPattern.SolidForeground;
 
             HSSFCellStyle styleContent = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-            styleContent.Alignment = HorizontalAlignment.LEFT;
-            styleContent.BorderBottom = BorderStyle.THIN;
-            styleContent.BorderLeft = BorderStyle.THIN;
-            styleContent.BorderRight = BorderStyle.THIN;
-            styleContent.BorderTop = BorderStyle.THIN;
+            styleContent.Alignment = HorizontalAlignment.Left;
+            styleContent.BorderBottom = BorderStyle.Thin;
+            styleContent.BorderLeft = BorderStyle.Thin;
+            styleContent.BorderRight = BorderStyle.Thin;
+            styleContent.BorderTop = BorderStyle.Thin;
 
             #endregion
             #region header Row

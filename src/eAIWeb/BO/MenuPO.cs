@@ -5,7 +5,6 @@ using System.Text;
 using System.Web;
 using System.Data;
 using System.Data.SqlTypes;
-using MVCExam.Utility;
 using eAIWeb.BO;
 
 namespace eAIWeb.Mobile.BO

@@ -7,6 +7,7 @@ using System.Data;
 using eAIWeb.BO.PO;
 using System.Drawing;
 using eAIWeb.Mobile.BO;
+using MenuPO = eAIWeb.Mobile.BO.MenuPO;
 
 namespace eAIWeb.Mobile
 {

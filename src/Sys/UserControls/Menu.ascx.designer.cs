@@ -1,0 +1,7 @@
+namespace eAIWeb.Sys.UserControls
+{
+    public partial class Menu
+    {
+        protected global::System.Web.UI.WebControls.TreeView tvMenu;
+    }
+}

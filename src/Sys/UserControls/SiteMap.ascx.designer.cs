@@ -1,0 +1,7 @@
+namespace eAIWeb.Sys.UserControls
+{
+    public partial class SiteMap
+    {
+        protected global::System.Web.UI.WebControls.Label lblSiteMap;
+    }
+}

@@ -16,6 +16,7 @@ namespace eAIWeb.Sys
 
         protected void Session_Start(object sender, EventArgs e)
         {
+            Session["DomainUser"] = Request.ServerVariables["LOGON_USER"];
         }
 
         protected void Application_BeginRequest(object sender, EventArgs e)
@@ -28,6 +29,12 @@ namespace eAIWeb.Sys
 
         protected void Application_Error(object sender, EventArgs e)
         {
+            // 交給錯誤頁(customErrors)顯示
+            if (Context.Session != null)
+            {
+                Session["ErrPage"] = Request.Path;
+                Session["ErrMsg"] = Server.GetLastError().GetBaseException().Message;
+            }
         }
 
         protected void Session_End(object sender, EventArgs e)

@@ -13,10 +13,17 @@ mkdir -p "$RUN/db" "$RUN/nginx"
 [ -f stubs/SqlServer/bin/SqlServer.dll ] || dotnet build stubs/SqlServer -c Release -o stubs/SqlServer/bin -v q -nologo || exit 1
 
 pids=()
-stop() { kill "${pids[@]}" 2>/dev/null; [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null; wait 2>/dev/null; exit 0; }
+stop() {
+  kill "${pids[@]}" 2>/dev/null
+  for f in "$RUN/nginx.pid" "$RUN/ldap/slapd.pid" "$RUN/mail/smtpd.pid"; do [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null; done
+  wait 2>/dev/null; exit 0
+}
 trap stop INT TERM
 
 wait_port() { for i in $(seq 1 150); do (echo > "/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.2; done; echo "port $1 did not open" >&2; stop; }
+
+bash stubs/ldap/start.sh "$RUN/ldap" > /dev/null || stop
+bash stubs/smtp/start.sh "$RUN/mail" > /dev/null || stop
 
 dotnet stubs/SqlServer/bin/SqlServer.dll 14330 "$RUN/db" eAIWeb=src/App_Data/eAIWeb.sql ERP=stubs/SqlServer/ERP.sql > "$RUN/sqlserver.log" 2>&1 &
 pids+=($!)

@@ -22,7 +22,15 @@ namespace Tests
 
         class WorkerRequest : SimpleWorkerRequest
         {
-            public WorkerRequest(string page) : base("/", AppDir, page, "", new StringWriter()) { }
+            readonly string path;
+
+            public WorkerRequest(string page) : base("/", AppDir, page, "", new StringWriter()) { path = "/" + page; }
+
+            public override string GetFilePath() { return path; }
+
+            public override string GetUriPath() { return path; }
+
+            public override string GetPathInfo() { return ""; }
 
             public override string MapPath(string path) { return Path.Combine(AppDir, path.TrimStart('/')); }
         }

@@ -23,8 +23,11 @@ namespace Tests
         class WorkerRequest : SimpleWorkerRequest
         {
             readonly string path;
+            readonly string cookie;
 
-            public WorkerRequest(string page) : base("/", AppDir, page, "", new StringWriter()) { path = "/" + page; }
+            public WorkerRequest(string page, string cookie) : base("/", AppDir, page, "", new StringWriter()) { path = "/" + page; this.cookie = cookie; }
+
+            public override string GetKnownRequestHeader(int index) { return index == HeaderCookie ? cookie : base.GetKnownRequestHeader(index); }
 
             public override string GetFilePath() { return path; }
 
@@ -36,16 +39,16 @@ namespace Tests
         }
 
         /// <summary>
-        /// Sets HttpContext.Current to a request for ~/page with a new session, as Mono's host would.
+        /// Sets HttpContext.Current to a request for ~/page (with a Cookie header) with a new session, as Mono's host would.
         /// </summary>
-        public static HttpContext Context(string page = "default.aspx")
+        public static HttpContext Context(string page = "default.aspx", string cookie = null)
         {
             Directory.CreateDirectory(AppDir);
             File.Copy(Path.Combine(Repo, "src", "Web.config"), Path.Combine(AppDir, "Web.config"), true);
             AppDomain.CurrentDomain.SetData(".appPath", AppDir + "/");
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
-            HttpContext context = new HttpContext(new WorkerRequest(page));
+            HttpContext context = new HttpContext(new WorkerRequest(page, cookie));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
                 HttpCookieMode.UseCookies, SessionStateMode.InProc, false));

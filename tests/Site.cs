@@ -39,15 +39,23 @@ namespace Tests
         }
 
         /// <summary>
-        /// Sets HttpContext.Current to a request for ~/page (with a Cookie header) with a new session, as Mono's host would.
+        /// Makes this process read its settings as the hosted site does, from Site.AppDir/Web.config (a copy of
+        /// src/Web.config): set before anything in System.Web reads configuration (module initializer below).
         /// </summary>
-        public static HttpContext Context(string page = "default.aspx", string cookie = null)
+        public static void Host()
         {
             Directory.CreateDirectory(AppDir);
             File.Copy(Path.Combine(Repo, "src", "Web.config"), Path.Combine(AppDir, "Web.config"), true);
             AppDomain.CurrentDomain.SetData(".appPath", AppDir + "/");
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+        }
+
+        /// <summary>
+        /// Sets HttpContext.Current to a request for ~/page (with a Cookie header) with a new session, as Mono's host would.
+        /// </summary>
+        public static HttpContext Context(string page = "default.aspx", string cookie = null)
+        {
             HttpContext context = new HttpContext(new WorkerRequest(page, cookie));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
@@ -61,6 +69,12 @@ namespace Tests
         {
             return eAIWeb.BO.Security.Encryptor(string.Format("<UserInfo><IP>127.0.0.1</IP><Account>{0}</Account><PW>{1}</PW></UserInfo>", account, storedPassword));
         }
+    }
+
+    static class HostAtLoad
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Run() { Site.Host(); }
     }
 
     /// <summary>A browser session: cookies, redirects, and WebForms postbacks of the last page's form.</summary>
@@ -121,4 +135,10 @@ namespace Tests
             return Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"").Groups[1].Value;
         }
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
 }

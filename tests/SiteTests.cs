@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using eAIWeb.BO;
 using Xunit;
@@ -16,6 +17,18 @@ namespace Tests
             Assert.Matches("name=\"txtAccount\" disabled=\"disabled\"", html);
             Assert.Matches("name=\"txtPwd\" disabled=\"disabled\"", html);
             Assert.Matches("name=\"btnLogin\" value=\"登入\" disabled=\"disabled\"", html);
+        }
+
+        [Fact]
+        public void LanguageSwitchOnSignInPageChangesTheMenuLanguage()
+        {
+            Browser browser = Browser.Admin();
+            browser.Get("/Sys/Login.aspx");
+            string html = browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlLanguage" }, { "ddlLanguage", "en-US" } });
+            Assert.Contains("<option selected=\"selected\" value=\"en-US\">", html);
+            html = browser.Get("/default.aspx");
+            Assert.Contains(">Groups</a>", html);
+            Assert.Contains("<span id=\"ctl00_SiteMap_lblSiteMap\">Home</span>", html);
         }
 
         [Fact]

@@ -256,10 +256,12 @@ namespace eAIWeb.Sys
         /// <param name="check">check狀態</param>
         private void NodeCheckBox(TreeNode Node, bool check)
         {
-            Node.Checked = check;
+            if (Node.Checked != check)      // Mono raises TreeNodeCheckChanged on every set: set only on change, or the handlers recurse without end
+                Node.Checked = check;
             foreach (TreeNode tmpNode in Node.ChildNodes)
             {
-                tmpNode.Checked = check;
+                if (tmpNode.Checked != check)
+                    tmpNode.Checked = check;
                 if (tmpNode.ChildNodes.Count > 0)
                 {
                     NodeCheckBox(tmpNode, check);

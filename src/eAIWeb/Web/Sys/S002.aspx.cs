@@ -261,6 +261,7 @@ namespace eAIWeb.Sys
             txtLev.Enabled = false;
             txtSeq.Enabled = false;
             ViewState["edit"] = "add";
+            ViewState["checkname"] = "";//新增時不沿用所選節點的名稱,否則與所選群組同名可略過重複檢查
             btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", lbldelmsg.Text);
             btnSave.Enabled = true;
             btnAdd.Enabled = false;

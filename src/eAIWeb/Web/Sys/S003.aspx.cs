@@ -247,7 +247,7 @@ namespace eAIWeb.Sys
             }
             else
                 lblCultureTextErr.Visible = false;
-            if (LanguagePO.IsRepeat(txtCultureValue.Text.Trim()))
+            if (lblBCultureValue.Text == "" && LanguagePO.IsRepeat(txtCultureValue.Text.Trim()))//新增時才檢查重複(修改時代碼不變)
             {
                 check = false;
                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "adderr", string.Format("alert('{0}');", lblIsDuplicate.Text), true);

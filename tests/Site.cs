@@ -49,6 +49,10 @@ namespace Tests
             AppDomain.CurrentDomain.SetData(".appPath", AppDir + "/");
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+            // Mono finds the web configuration first through a request; later reads without one reuse it
+            HttpContext.Current = new HttpContext(new WorkerRequest("default.aspx", null));
+            System.Web.Configuration.WebConfigurationManager.ConnectionStrings.ToString();
+            HttpContext.Current = null;
         }
 
         /// <summary>

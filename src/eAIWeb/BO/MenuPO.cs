@@ -88,7 +88,7 @@ namespace eAIWeb.Mobile.BO
         public static int checkdeldata(string Function_ID)
         {
             DBAccess dba = new DBAccess();
-            StringBuilder strSQL = new StringBuilder(" select (SELECT count(1) FROM sysPermission where Function_ID = @Function_ID )")
+            StringBuilder strSQL = new StringBuilder(" select (SELECT count(1) FROM PermissionM where Function_ID = @Function_ID )")
                 .Append(" + (select COUNT(1) from MenuM where Parent_ID = @Function_ID) as num ");
             dba.AddParameter("@Function_ID", Function_ID);
             object obj = dba.DBExecuteScalar(strSQL.ToString());

@@ -93,7 +93,7 @@ namespace Tests
         public readonly string Sfx = Guid.NewGuid().ToString("N").Substring(0, 8);
         readonly List<object[]> undo = new List<object[]>();
 
-        static DBAccess Db(object[] nameValues)
+        public static DBAccess Db(params object[] nameValues)
         {
             DBAccess db = new DBAccess();
             for (int i = 0; i < nameValues.Length; i += 2)

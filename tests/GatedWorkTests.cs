@@ -30,16 +30,6 @@ namespace Tests
 
         static string Uid() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        static DBAccess Db(params object[] parms)
-        {
-            DBAccess db = new DBAccess();
-            for (int i = 0; i < parms.Length; i += 2)
-            {
-                db.AddParameter((string)parms[i], parms[i + 1]);
-            }
-            return db;
-        }
-
         /// <summary>A table as the handlers build it from tree nodes: the values fill its rows in order.</summary>
         static DataTable Table(string[] columns, params string[] values)
         {
@@ -79,7 +69,7 @@ namespace Tests
         static string Insert(string sql, params object[] parms)
         {
             string id = Guid.NewGuid().ToString().ToUpper();
-            Db(new object[] { "@ID", id }.Concat(parms).ToArray()).ExecuteNonQuery(sql);
+            TestRows.Db(new object[] { "@ID", id }.Concat(parms).ToArray()).ExecuteNonQuery(sql);
             return id;
         }
 
@@ -112,7 +102,7 @@ namespace Tests
         {
             foreach (string id in ids.Where(i => i != null))
             {
-                Db("@ID", id).ExecuteNonQuery("DELETE FROM sysPermission WHERE Function_ID = @ID OR Control_ID = @ID; DELETE FROM PermissionM WHERE Function_ID = @ID OR Control_ID = @ID; "
+                TestRows.Db("@ID", id).ExecuteNonQuery("DELETE FROM sysPermission WHERE Function_ID = @ID OR Control_ID = @ID; DELETE FROM PermissionM WHERE Function_ID = @ID OR Control_ID = @ID; "
                     + "DELETE FROM SysRoleDataPerm WHERE Role_ID = @ID; DELETE FROM sysUser WHERE ID = @ID; DELETE FROM sysRole WHERE Role_ID = @ID; "
                     + "DELETE FROM sysGroup WHERE Group_ID = @ID; DELETE FROM sysMenu WHERE Function_ID = @ID; DELETE FROM MenuM WHERE Function_ID = @ID");
             }
@@ -159,7 +149,7 @@ namespace Tests
             finally
             {
                 Drop(id);
-                Db("@A", name, "@B", renamed).ExecuteNonQuery("DELETE FROM sysLanguageMenu WHERE KeyValue = @A OR KeyValue = @B");
+                TestRows.Db("@A", name, "@B", renamed).ExecuteNonQuery("DELETE FROM sysLanguageMenu WHERE KeyValue = @A OR KeyValue = @B");
             }
         }
 
@@ -186,7 +176,7 @@ namespace Tests
                 // a folder with menus can neither become a page (lblnodechange) nor go (lblNodel); nor can a granted page
                 Assert.Equal(2, sysMenuPO.checknodechange(folder));
                 Assert.Equal(2, sysMenuPO.checkdeldata(folder));
-                Db("@F", a, "@C", Admin).ExecuteNonQuery("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type) VALUES (@F, @C, 'U')");
+                TestRows.Db("@F", a, "@C", Admin).ExecuteNonQuery("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type) VALUES (@F, @C, 'U')");
                 Assert.Equal(1, sysMenuPO.checkdeldata(a));
 
                 // btnDown on the first: it swaps places with the next
@@ -218,7 +208,7 @@ namespace Tests
             }
             finally
             {
-                Db("@K", key).ExecuteNonQuery("DELETE FROM sysLanguageMenu WHERE KeyValue = @K");
+                TestRows.Db("@K", key).ExecuteNonQuery("DELETE FROM sysLanguageMenu WHERE KeyValue = @K");
             }
         }
 
@@ -250,7 +240,7 @@ namespace Tests
                 Assert.Equal(0, sysRolePO.sysRoleDelcheck(id));
                 sysRolePO.deldata(id);
                 Assert.Empty(sysRolePO.GetNodeData(id).Rows);
-                Assert.Equal(0, (int)Db("@ID", id).DBExecuteScalar("SELECT COUNT(1) FROM SysRoleDataPerm WHERE Role_ID = @ID"));
+                Assert.Equal(0, (int)TestRows.Db("@ID", id).DBExecuteScalar("SELECT COUNT(1) FROM SysRoleDataPerm WHERE Role_ID = @ID"));
             }
             finally
             {
@@ -280,7 +270,7 @@ namespace Tests
                 Assert.Equal(new object[] { 1, 0 }, new[] { sysRolePO.GetNodeData(child).Rows[0]["Seq"], sysRolePO.GetNodeData(next).Rows[0]["Seq"] });
 
                 // a role granted a menu, or given to a user, stays (lblRoleMsg)
-                Db("@F", SysFolder, "@C", child).ExecuteNonQuery("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type) VALUES (@F, @C, 'R')");
+                TestRows.Db("@F", SysFolder, "@C", child).ExecuteNonQuery("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type) VALUES (@F, @C, 'R')");
                 Assert.Equal(1, sysRolePO.sysRoleDelcheck(child));
                 user = NewUser("U" + u, null, parent);
                 Assert.Equal(1, sysRolePO.sysRoleDelcheck(parent));

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Xml.Linq;
 using System.Data;
-using System.Data.SqlClient;
 using System.Text.RegularExpressions;
 using System.Web;
 using eAIWeb.BO;
@@ -79,25 +76,12 @@ namespace Tests
             return HttpUtility.HtmlDecode(Regex.Match(html, "<span id=\"ctl00_ContentPlaceHolder1_" + id + "\"[^>]*>([^<]*)</span>").Groups[1].Value);
         }
 
-        /// <summary>
-        /// Runs SQL on the program's database with parameters @p0, @p1, ..., connecting as the program does
-        /// (src/Web.config's connection string). Not through DBAccess: it reads that string through
-        /// WebConfigurationManager, which Mono answers from the machine files alone once anything
-        /// (HttpUtility does) has read web configuration before Site.Context().
-        /// </summary>
-        static readonly string Connection = Security.Decryptor(XDocument.Load(System.IO.Path.Combine(Site.Repo, "src", "Web.config"))
-            .Descendants("add").First(e => (string)e.Attribute("name") == "EAIWebDBConnectionString").Attribute("connectionString").Value);
-
+        /// <summary>Runs SQL on the program's database with parameters @p0, @p1, ...</summary>
         public static DataTable Sql(string sql, params object[] args)
         {
-            using (SqlConnection conn = new SqlConnection(Connection))
-            using (SqlCommand cmd = new SqlCommand(sql, conn))
-            {
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-                DataTable dt = new DataTable();
-                new SqlDataAdapter(cmd).Fill(dt);
-                return dt;
-            }
+            DBAccess db = new DBAccess();
+            for (int i = 0; i < args.Length; i++) db.AddParameter("@p" + i, args[i]);
+            return db.DBExecuteDataTable(sql);
         }
 
         public static void Exec(string sql, params object[] args)

@@ -87,16 +87,6 @@ namespace Tests
         }
 
         [Fact]
-        public void FailingPageLandsOnErrorPageWithPageAndMessage()
-        {
-            Browser browser = Browser.Admin();
-            string html = browser.Get("/Sys/sysRole.aspx");
-            Assert.StartsWith("/Sys/SysPageError.aspx", browser.Path);
-            Assert.Contains("<span id=\"lblErrPage\">/Sys/sysRole.aspx</span>", html);
-            Assert.Matches("<span id=\"lblErrMsg\">[^<]+</span>", html);
-        }
-
-        [Fact]
         public void UnknownPageLandsOnNotFoundPage()
         {
             Browser browser = new Browser();

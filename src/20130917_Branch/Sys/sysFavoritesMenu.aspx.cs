@@ -256,7 +256,7 @@ namespace eAIWeb.Sys
         /// <param name="check">check狀態</param>
         private void NodeCheckBox(TreeNode Node, bool check)
         {
-            if (Node.Checked != check)      // Mono raises TreeNodeCheckChanged on every set: set only on change, or the handlers recurse without end
+            if (Node.Checked != check)      //Mono 每次設定 Checked 都觸發 TreeNodeCheckChanged,僅在變更時設定,否則無限遞迴
                 Node.Checked = check;
             foreach (TreeNode tmpNode in Node.ChildNodes)
             {

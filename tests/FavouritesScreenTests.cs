@@ -16,29 +16,20 @@ namespace Tests
     {
         const string Home = "40000000-0000-0000-0000-000000000001", Sys = "40000000-0000-0000-0000-000000000002",
             Groups = "40000000-0000-0000-0000-000000000003", Favourites = "40000000-0000-0000-0000-000000000008";
-        readonly Guid user = Guid.NewGuid();
+        readonly TestRows t = new TestRows();
+        readonly Guid user;
         readonly Browser b;
 
         public FavouritesScreenTests()
         {
-            string account = "fav" + user.ToString("N").Substring(0, 8);
-            Exec("INSERT INTO sysUser (ID, Name, Acunt, Password, On_Work_Flag) VALUES (@p0, @p1, @p1, @p2, 1)", user, account, Security.Encryptor("pw"));
+            user = t.User(null, null, "fav" + t.Sfx, Security.Encryptor("pw"));
+            t.Undo("sysFavoritesMenu", "User_ID", user);
             foreach (string f in new[] { Home, Sys, Groups, Favourites })
-                Permit(f);
-            b = new Browser(Site.LoginInfo(account, Security.Encryptor("pw")));
+                t.Grant(new Guid(f), user, "U");
+            b = new Browser(Site.LoginInfo("fav" + t.Sfx, Security.Encryptor("pw")));
         }
 
-        public void Dispose()
-        {
-            Exec("DELETE FROM sysFavoritesMenu WHERE User_ID = @p0", user);
-            Exec("DELETE FROM sysPermission WHERE Control_ID = @p0", user);
-            Exec("DELETE FROM sysUser WHERE ID = @p0", user);
-        }
-
-        void Permit(string function)
-        {
-            Exec("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag) VALUES (@p0, @p1, 'U', 1, 1, 1, 1)", function, user);
-        }
+        public void Dispose() { t.Dispose(); }
 
         /// <summary>The user's favourites: Function_ID (upper case) to Seq.</summary>
         Dictionary<string, int> Saved()

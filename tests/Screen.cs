@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -76,17 +77,20 @@ namespace Tests
             return HttpUtility.HtmlDecode(Regex.Match(html, "<span id=\"ctl00_ContentPlaceHolder1_" + id + "\"[^>]*>([^<]*)</span>").Groups[1].Value);
         }
 
-        /// <summary>Runs SQL on the program's database with parameters @p0, @p1, ...</summary>
+        /// <summary>Runs SQL on the program's database (TestRows.Db) with parameters @p0, @p1, ...</summary>
         public static DataTable Sql(string sql, params object[] args)
         {
-            DBAccess db = new DBAccess();
-            for (int i = 0; i < args.Length; i++) db.AddParameter("@p" + i, args[i]);
-            return db.DBExecuteDataTable(sql);
+            return Db(args).DBExecuteDataTable(sql);
         }
 
         public static void Exec(string sql, params object[] args)
         {
-            Sql(sql, args);
+            Db(args).ExecuteNonQuery(sql);
+        }
+
+        static DBAccess Db(object[] args)
+        {
+            return TestRows.Db(args.SelectMany((a, i) => new[] { "@p" + i, a }).ToArray());
         }
 
         static string Attr(string tag, string name)

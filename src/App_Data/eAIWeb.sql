@@ -148,18 +148,8 @@ INSERT INTO sysMenu (Function_ID, Parent_ID, Path, Name, Seq) VALUES ('40000000-
 INSERT INTO sysMenu (Function_ID, Parent_ID, Path, Name, Seq) VALUES ('40000000-0000-0000-0000-00000000000C', '40000000-0000-0000-0000-00000000000A', '/Mobile/PermissionM.aspx', N'行動權限管理', 1);
 
 -- every menu row (folders too: the menu trees only show permitted rows) granted to the admin role with all flags
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000001', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000002', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000003', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000004', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000005', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000006', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000007', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000008', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-000000000009', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-00000000000A', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-00000000000B', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
-INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID) VALUES ('40000000-0000-0000-0000-00000000000C', '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001');
+INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Delete_Flag, Modify_Flag, Export_Flag, Create_ID)
+    SELECT Function_ID, '20000000-0000-0000-0000-000000000001', 'R', 1, 1, 1, 1, '30000000-0000-0000-0000-000000000001' FROM sysMenu;
 
 INSERT INTO sysLanguageList (CultureValue, CultureText) VALUES ('zh-TW', N'繁體中文');
 INSERT INTO sysLanguageList (CultureValue, CultureText) VALUES ('en-US', N'English');

@@ -432,7 +432,6 @@ class Db : IDisposable
         }
         var types = new string[n];
         for (int i = 0; i < n; i++) types[i] = MapType(decl[i]) ?? Infer(rows, i);
-        if (Environment.GetEnvironmentVariable("TDSDEBUG") != null) Console.Error.WriteLine(sql + " => " + string.Join(",", decl) + " => " + string.Join(",", types));
         return (names, rows, types, r.RecordsAffected);
     }
 
@@ -440,9 +439,7 @@ class Db : IDisposable
     {
         if (d is "INTEGER" or "REAL" or "TEXT" or "BLOB" or "NUM" or "" or null) return null; // SQLite's own: no declared type
         d = d.ToLowerInvariant();
-        return d.Contains("uniqueidentifier") ? "guid" : d == "bit" ? "bit" : d.Contains("bigint") ? "bigint" : d.Contains("int") ? "int"
-            : d.Contains("date") || d == "time" ? "datetime" : d.Contains("float") || d.Contains("real") || d.Contains("double") || d.Contains("dec")
-            || d.Contains("numeric") || d.Contains("money") ? "float" : "nvarchar";
+        return d.Contains("uniqueidentifier") ? "guid" : d == "bit" ? "bit" : d == "int" ? "int" : d.Contains("date") ? "datetime" : "nvarchar";
     }
 
     static string Infer(List<object[]> rows, int i)
@@ -709,7 +706,7 @@ class Db : IDisposable
     }
 
     // CREATE TABLE: T-SQL column types kept (they drive the TDS types), text and uniqueidentifier columns
-    // COLLATE NOCASE (SQL Server's default case-insensitive collation), IDENTITY -> INTEGER PRIMARY KEY AUTOINCREMENT.
+    // COLLATE NOCASE (SQL Server's default case-insensitive collation).
     string CreateTable(List<Tok> s)
     {
         var t = Rewrite(s);
@@ -720,33 +717,15 @@ class Db : IDisposable
             if (t[i].S == "(") d++; if (t[i].S == ")") d--;
             if (d == 0 && t[i].S == ",") defs.Add(new()); else defs[^1].Add(t[i]);
         }
-        var outp = new List<string>(); bool identity = false;
-        foreach (var def0 in defs)
+        var outp = new List<string>();
+        foreach (var def in defs)
         {
-            var def = def0.Where(x => !(x.Is("CLUSTERED") || x.Is("NONCLUSTERED") || x.Is("ROWGUIDCOL"))).ToList();
-            for (int i = 0; i < def.Count; i++) // WITH (...) and ON [PRIMARY] options
-                if ((def[i].Is("WITH") && i + 1 < def.Count && def[i + 1].S == "(") ) { def.RemoveRange(i, Match(def, i + 1) - i + 1); i--; }
-                else if (def[i].Is("ON") && i + 1 < def.Count && def[i + 1].Name.Equals("PRIMARY", StringComparison.OrdinalIgnoreCase)) { def.RemoveRange(i, 2); i--; }
-            if (def.Count == 0) continue;
-            if (def[0].Is("CONSTRAINT") || def[0].Is("PRIMARY") || def[0].Is("UNIQUE") || def[0].Is("FOREIGN") || def[0].Is("CHECK"))
-            {
-                if (identity && def.Any(x => x.Is("PRIMARY"))) continue;
-                outp.Add(Join(def)); continue;
-            }
-            var type = def.Count > 1 ? def[1].Name : "";
+            if (def[0].Is("PRIMARY")) { outp.Add(Join(def)); continue; }
+            var type = def[1].Name;
             int rest = 2;
             if (def.Count > 2 && def[2].S == "(") { rest = Match(def, 2) + 1; if (!def[3].Is("max")) type += Join(def.GetRange(2, rest - 2)).Replace(" ", ""); }
-            var tail = def.Skip(rest).ToList();
-            int id = tail.FindIndex(x => x.Is("IDENTITY"));
-            if (id >= 0)
-            {
-                tail.RemoveRange(id, tail.Count > id + 1 && tail[id + 1].S == "(" ? Match(tail, id + 1) - id + 1 : 1);
-                int pk = tail.FindIndex(x => x.Is("PRIMARY")); if (pk >= 0) tail.RemoveRange(pk, 2);
-                type = "INTEGER PRIMARY KEY AUTOINCREMENT"; identity = true;
-            }
-            int coll = tail.FindIndex(x => x.Is("COLLATE")); if (coll >= 0) tail.RemoveRange(coll, 2);
-            if (Regex.IsMatch(type, "char|text|uniqueidentifier", RegexOptions.IgnoreCase)) type += " COLLATE NOCASE";
-            outp.Add($"{def[0].S} {type} {Join(tail)}");
+            if (Regex.IsMatch(type, "char|uniqueidentifier", RegexOptions.IgnoreCase)) type += " COLLATE NOCASE";
+            outp.Add($"{def[0].S} {type} {Join(def.Skip(rest))}");
         }
         return $"CREATE TABLE {Join(t.GetRange(2, open - 2))} ({string.Join(", ", outp)})";
     }

@@ -9,8 +9,8 @@ RUN=$ROOT/.run
 PORT=${PORT:-8080}
 mkdir -p "$RUN/db" "$RUN/nginx"
 [ "${FRESH:-0}" = 1 ] && rm -f "$RUN"/db/*.db
-[ -f src/bin/eAIWeb.dll ] || dotnet build src -v q -nologo || exit 1
-[ -f stubs/SqlServer/bin/SqlServer.dll ] || dotnet build stubs/SqlServer -c Release -o stubs/SqlServer/bin -v q -nologo || exit 1
+dotnet build src -v q -nologo || exit 1
+dotnet build stubs/SqlServer -c Release -o stubs/SqlServer/bin -v q -nologo || exit 1
 
 pids=()
 stop() {

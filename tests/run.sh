@@ -3,8 +3,6 @@
 # (start.sh), runs all tests under Mono, and stops it all again.
 set -u
 cd "$(dirname "$0")/.."
-dotnet build src -v q -nologo || exit 1
-dotnet build stubs/SqlServer -c Release -o stubs/SqlServer/bin -v q -nologo || exit 1
 dotnet build tests -v q -nologo || exit 1
 rm -rf src/Log src/SysSet.xml
 FRESH=1 ./start.sh > .run-start.log 2>&1 &

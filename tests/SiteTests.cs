@@ -20,6 +20,17 @@ namespace Tests
         }
 
         [Fact]
+        public void SignInPostedWithoutLicenceDoesNotSignIn()
+        {
+            Browser browser = new Browser();
+            browser.Get("/Sys/Login.aspx");
+            browser.Post(new Dictionary<string, string> { { "txtAccount", "admin" }, { "txtPwd", "admin" }, { "btnLogin", "登入" } });
+            Assert.Equal("/Sys/Login.aspx", browser.Path);
+            browser.Get("/default.aspx");
+            Assert.Equal("/Sys/Login.aspx", browser.Path);
+        }
+
+        [Fact]
         public void LanguageSwitchOnSignInPageChangesTheMenuLanguage()
         {
             Browser browser = Browser.Admin();

@@ -122,6 +122,7 @@ namespace eAIWeb.Sys
         }
         protected void btnLogin_Click(object sender, EventArgs e)
         {
+            if (!btnLogin.Enabled) return;//Mono 仍會執行停用按鈕的事件,無合法授權時不可登入
             AuthPO po = new AuthPO();
             DataTable dt = po.GetUserByAcunt(this.txtAccount.Text);
             if (dt != null)

@@ -399,6 +399,7 @@ namespace eAIWeb.Sys
             this.rblDataPerm.SelectedValue = "G";
 
             this.ViewState["edit"] = "add";
+            this.ViewState["checkname"] = "";//新增時不沿用所選節點的名稱,否則與所選目錄同名可略過重複檢查
 
             btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", lbldelmsg.Text);
 

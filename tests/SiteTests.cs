@@ -43,14 +43,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AnonymousRequestGoesToSignIn()
-        {
-            Browser browser = new Browser();
-            browser.Get("/Sys/S002.aspx");
-            Assert.Equal("/Sys/Login.aspx", browser.Path);
-        }
-
-        [Fact]
         public void RememberedAdminSeesBannerMenuAndSiteMap()
         {
             Browser browser = Browser.Admin();

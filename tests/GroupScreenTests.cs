@@ -125,5 +125,20 @@ namespace Tests
                 Clean(q, p);
             }
         }
+
+        // 取消, 儲存 and 刪除 reset the buttons: 新增 comes back only with the right to add
+        [Fact]
+        public void UserWithoutAddRightGetsNoAddButtonBack()
+        {
+            using (TestRows t = new TestRows())
+            {
+                t.Group(name: "N" + t.Sfx);
+                Browser b = UserWith(t, Page, false, true, true);
+                b.Get(Page);
+                SelectNode(b, "TreeView1", "N" + t.Sfx);
+                Click(b, "btnEdit", "修改");
+                Assert.False(Enabled(Click(b, "btnCancel", "取消"), "btnAdd"));
+            }
+        }
     }
 }

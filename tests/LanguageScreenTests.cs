@@ -55,8 +55,12 @@ namespace Tests
 
                 Event(b, "GridView1", Row(b.Html, v1, out _));
                 Assert.Contains("value=\"Lang " + id + "\"", b.Html);
-                Click(b, "btnSave", "儲存", "txtCultureText", "Edited " + id);
-                Assert.Equal("Edited " + id, Text(v1));
+                Click(b, "btnSave", "儲存", "txtCultureText", "Edited & " + id);
+                Assert.Equal("Edited & " + id, Text(v1));
+                // saved again as the row shows it: the text itself, not its HTML form
+                Event(b, "GridView1", Row(b.Html, v1, out _));
+                Click(b, "btnSave", "儲存");
+                Assert.Equal("Edited & " + id, Text(v1));
 
                 List<string> grid = Grid(b.Html);   // CultureValue ascending at first, descending after the header's second click
                 Assert.True(grid.IndexOf(v1) < grid.IndexOf(v2) && grid.IndexOf(v2) < grid.IndexOf("zh-TW"), string.Join(",", grid));

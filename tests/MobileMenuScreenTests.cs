@@ -109,5 +109,20 @@ namespace Tests
                 foreach (string n in new[] { "Q" + id, p, f }) Exec("DELETE FROM MenuM WHERE Name = @p0", n);
             }
         }
+
+        // 取消, 儲存 and 刪除 reset the buttons: 新增 comes back only with the right to add
+        [Fact]
+        public void UserWithoutAddRightGetsNoAddButtonBack()
+        {
+            using (TestRows t = new TestRows())
+            {
+                t.Menu("N" + t.Sfx, mobile: true);
+                Browser b = UserWith(t, "/Mobile/MenuM.aspx", false, true, true);
+                b.Get("/Mobile/MenuM.aspx");
+                SelectNode(b, "TreeView1", "N" + t.Sfx);
+                Click(b, "btnEdit", "修改");
+                Assert.False(Enabled(Click(b, "btnCancel", "取消"), "btnAdd"));
+            }
+        }
     }
 }

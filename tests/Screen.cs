@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
@@ -75,6 +76,22 @@ namespace Tests
         public static string Label(string html, string id)
         {
             return HttpUtility.HtmlDecode(Regex.Match(html, "<span id=\"ctl00_ContentPlaceHolder1_" + id + "\"[^>]*>([^<]*)</span>").Groups[1].Value);
+        }
+
+        /// <summary>Whether the last page shows a button of the content area enabled.</summary>
+        public static bool Enabled(string html, string button)
+        {
+            return !Regex.Match(html, "<input[^>]*name=\"" + Regex.Escape(P + button) + "\"[^>]*>").Value.Contains("disabled=\"disabled\"");
+        }
+
+        /// <summary>A browser signed in (remember-me cookie) as a new user of t, granted the page (a sysMenu path) with these rights.</summary>
+        internal static Browser UserWith(TestRows t, string path, bool add, bool modify, bool delete)
+        {
+            Guid user = t.User(null, null);
+            Exec("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Modify_Flag, Delete_Flag) SELECT Function_ID, @p0, 'U', @p1, @p2, @p3 FROM sysMenu WHERE Path = @p4",
+                user, add, modify, delete, path);
+            t.UndoSql("DELETE FROM sysPermission WHERE Control_ID = @C", "@C", user);
+            return new Browser(Site.LoginInfo("u" + t.Sfx, "x"));
         }
 
         /// <summary>Runs SQL on the program's database (TestRows.Db) with parameters @p0, @p1, ...</summary>

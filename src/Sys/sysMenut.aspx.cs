@@ -260,7 +260,7 @@ namespace eAIWeb.Sys
                     if (sysMenuPO.checknodechange(this.txtFunction_ID.Text.Trim()) > 0)
                     {
                         this.cbxlblfuntype.Checked = true;
-                        lblmsg.Text = string.Format("alert('{0}');", this.lblnodechange.Text);
+                        ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "nodechange", string.Format("alert('{0}');", this.lblnodechange.Text), true);
                     }
                     else
                     {
@@ -328,6 +328,9 @@ namespace eAIWeb.Sys
 
                     if (this.ViewState["edit"].ToString() == "edit")
                     {
+                        this.lblNameerr.Visible = false;
+                        this.lblPatherr.Visible = false;
+                        this.lblSeqerr.Visible = false;
                         if (sysMenuPO.Editdata(this.txtFunction_ID.Text.Trim(), this.ddlParent_ID.SelectedValue.ToString().Trim(),
                             this.txtPath.Text.Trim(), this.txtName.Text.Trim(), this.txtSeq.Text.Trim(), this.rblDataPerm.Visible ? this.rblDataPerm.SelectedValue : "", this.lblOName.Text.Trim()) > 0)
                         {
@@ -573,7 +576,7 @@ namespace eAIWeb.Sys
         #region btnuse
         private void btnuse(bool use)
         {
-            this.btnAdd.Enabled = !use;
+            this.btnAdd.Enabled = !use && User.IsNewAuth;
             this.btnEdit.Enabled = use;
             this.btnDel.Enabled = use;
             this.btnSave.Enabled = use;
@@ -711,7 +714,7 @@ namespace eAIWeb.Sys
         protected void grdlanguage_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.ddlCultureValue.SelectedValue = this.grdlanguage.Rows[this.grdlanguage.SelectedIndex].Cells[2].Text;
-            this.txtTranslation.Text = this.grdlanguage.Rows[this.grdlanguage.SelectedIndex].Cells[3].Text;
+            this.txtTranslation.Text = HttpUtility.HtmlDecode(this.grdlanguage.Rows[this.grdlanguage.SelectedIndex].Cells[3].Text);
             this.ddlCultureValue.Enabled = false;
 
             this.getLangList();

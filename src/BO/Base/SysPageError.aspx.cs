@@ -52,7 +52,7 @@ namespace eAIWeb.Sys
         {
             try
             {
-                string user = lbluser.Text;
+                string user = string.Empty;
                 if (Session["Acunt"] != null)
                 {
                     user = Session["Acunt"].ToString().Trim();

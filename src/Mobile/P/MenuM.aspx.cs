@@ -245,7 +245,7 @@ namespace eAIWeb.Mobile
                     cbxlblfuntype.Checked = true;
 
 
-                    lblmsg.Text = string.Format("alert('{0}');", lblnodechange.Text);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "nodechange", string.Format("alert('{0}');", lblnodechange.Text), true);
                 }
                 else
                 {
@@ -300,6 +300,9 @@ namespace eAIWeb.Mobile
                     }
                     if (this.ViewState["edit"].ToString() == "edit")
                     {
+                        lblNameerr.Visible = false;
+                        lblPatherr.Visible = false;
+                        lblSeqerr.Visible = false;
                         if (MenuPO.Editdata(txtFunction_ID.Text.Trim(), ddlParent_ID.SelectedValue.ToString().Trim(), txtPath.Text.Trim(), txtPicPath.Text.Trim(), txtName.Text.Trim(), txtSeq.Text.Trim()) > 0)
                         {
                             lblmsg.Text = "";
@@ -507,7 +510,7 @@ namespace eAIWeb.Mobile
 
         private void btnuse(bool use)
         {
-            btnAdd.Enabled = !use;
+            btnAdd.Enabled = !use && User.IsNewAuth;
             btnEdit.Enabled = use;
             btnDel.Enabled = use;
             btnSave.Enabled = use;

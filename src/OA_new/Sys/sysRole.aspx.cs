@@ -419,6 +419,8 @@ namespace eAIWeb.Sys{
             lblmsg.Text = string.Empty;
             txtSeq.Text = string.Empty;
             TreeRole.FindNode("0").Select();
+            btnUp.Enabled = false;
+            btnDown.Enabled = false;
             foreach (TreeNode tn in TreeView1.Nodes)  //第一筆... 
             {
                 clearPremTree(tn);
@@ -430,7 +432,7 @@ namespace eAIWeb.Sys{
         /// <param name="use"></param>
         private void btnuse(Boolean use)
         {
-            btnAdd.Enabled = !use;
+            btnAdd.Enabled = !use && User.IsNewAuth;
             btnEdit.Enabled = use;
             btnDel.Enabled = use;
             btnSave.Enabled = use;

@@ -191,7 +191,7 @@ namespace eAIWeb.Mobile
             root.NavigateUrl = "";
             root.Target = "_Top";
             TreeUserGroup.Nodes.Add(root);
-            TreeGroup.ExpandAll();
+            TreeUserGroup.ExpandAll();
         }
         #endregion
         #region MenuTree事件
@@ -559,7 +559,7 @@ namespace eAIWeb.Mobile
             {
                 checknode(node, ref selectlist);
             }
-            if (selectlist.Rows.Count > 0)
+            if (selectlist.Rows.Count > 0 && User.IsDeleteAuth)
             {
                 MenuPO.deldata(selectlist);
             }
@@ -590,7 +590,7 @@ namespace eAIWeb.Mobile
             DataTable AddList = new DataTable();
             AddList.Columns.Add("Function_ID");
           
-                if (ViewState["edit"].ToString() == "add")
+                if (ViewState["edit"].ToString() == "add" && User.IsNewAuth)
                 {   
                     Addnode(TreeMenu.Nodes[0], ref AddList);
                     if (AddList.Rows.Count > 0)
@@ -754,7 +754,10 @@ namespace eAIWeb.Mobile
             e.Node.Select();
             TreeMenuSelected();
             NodeCheckBox(e.Node, e.Node.Checked);
-            
+            if (!User.IsNewAuth && !User.IsModifyAuth)
+            {
+                btnEdit.Enabled = false;
+            }
         }
 
       
@@ -779,6 +782,14 @@ namespace eAIWeb.Mobile
             e.Node.Select();
             TreePermMenuelected();
             NodeCheckBoxPrem(e.Node, e.Node.Checked);
+            if (!User.IsDeleteAuth)
+            {
+                btnDel.Enabled = false;
+            }
+            if (!User.IsNewAuth && !User.IsModifyAuth)
+            {
+                btnEdit.Enabled = false;
+            }
         }
         private void NodeCheckBoxPrem(TreeNode Node, bool check)
         {

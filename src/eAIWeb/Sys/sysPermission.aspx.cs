@@ -166,7 +166,7 @@ namespace eAIWeb.Sys
             tRoot.Target = "_Top";
             TreeUserGroup.Nodes.Add(tRoot);
 
-            TreeGroup.ExpandAll();
+            TreeUserGroup.ExpandAll();
 
         }
 
@@ -490,6 +490,7 @@ namespace eAIWeb.Sys
             {
                 btnUser.Visible = false;
                 btnGroupSelect.Visible = false;
+                btnRole.Visible = false;
                 ddlControl_IDf.Enabled = false;
             }
 
@@ -735,7 +736,7 @@ namespace eAIWeb.Sys
             {
                 checknode(tNode, ref dt);
             }
-            if (dt.Rows.Count > 0)
+            if (dt.Rows.Count > 0 && User.IsDeleteAuth)
             {
                 sysPermissionPO.deldata(dt);
             }
@@ -768,7 +769,7 @@ namespace eAIWeb.Sys
         {
             DataTable dt = new DataTable();
             dt.Columns.Add("Function_ID");
-            if (this.ViewState["edit"].ToString() == "add")
+            if (this.ViewState["edit"].ToString() == "add" && User.IsNewAuth)
             {
                 Addnode(TreeMenu.Nodes[0], ref dt);
                 if (dt.Rows.Count > 0)
@@ -784,7 +785,7 @@ namespace eAIWeb.Sys
                     }
                 }
             }
-            if (this.ViewState["edit"].ToString() == "edit")
+            if (this.ViewState["edit"].ToString() == "edit" && User.IsModifyAuth)
             {
                 editnode(TreePermMenu.Nodes[0], ref dt);
                 if (dt.Rows.Count > 0)
@@ -950,6 +951,10 @@ namespace eAIWeb.Sys
             e.Node.Select();
             TreeMenuSelected();
             NodeCheckBox(e.Node, e.Node.Checked);
+            if (!User.IsNewAuth && !User.IsModifyAuth)
+            {
+                btnEdit.Enabled = false;
+            }
         }
 
         private void NodeCheckBox(TreeNode Node, bool check)
@@ -972,7 +977,15 @@ namespace eAIWeb.Sys
             e.Node.Select();
             TreePermMenuelected();
             NodeCheckBoxPrem(e.Node, e.Node.Checked);
+            if (!User.IsDeleteAuth)
+            {
+                btnDel.Enabled = false;
+            }
 
+            if (!User.IsNewAuth && !User.IsModifyAuth)
+            {
+                btnEdit.Enabled = false;
+            }
         }
 
         private void NodeCheckBoxPrem(TreeNode Node, bool check)

@@ -474,7 +474,7 @@ namespace eAIWeb.Sys
         /// <param name="use"></param>
         private void btnuse(bool use)
         {
-            btnAdd.Enabled = !use;
+            btnAdd.Enabled = !use && User.IsNewAuth;
             btnEdit.Enabled = use;
             btnDel.Enabled = use;
             btnSave.Enabled = use;

@@ -161,7 +161,7 @@ namespace eAIWeb.Sys
         protected void GridView1_SelectedIndexChanged(object sender, EventArgs e)
         {
             txtCultureValue.Text = GridView1.Rows[GridView1.SelectedIndex].Cells[2].Text;
-            txtCultureText.Text = GridView1.Rows[GridView1.SelectedIndex].Cells[3].Text;
+            txtCultureText.Text = Server.HtmlDecode(GridView1.Rows[GridView1.SelectedIndex].Cells[3].Text);
             lblBCultureValue.Text = GridView1.Rows[GridView1.SelectedIndex].Cells[2].Text;
             txtCultureValue.Enabled = false;
             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "add", "$('[id$=maintenance-form]').dialog('open')", true);
@@ -233,14 +233,14 @@ namespace eAIWeb.Sys
         private bool CheckFormat()
         {
             bool check = true;
-            if (txtCultureValue.Text == "")
+            if (txtCultureValue.Text.Trim() == "")
             {
                 check = false;
                 lbltxtCultureValueerr.Visible = true;
             }
             else
                 lbltxtCultureValueerr.Visible = false;
-            if (txtCultureText.Text == "")
+            if (txtCultureText.Text.Trim() == "")
             {
                 check = false;
                 lblCultureTextErr.Visible = true;

@@ -45,6 +45,8 @@ namespace Tests
             Assert.True(AD.IsExist(ds, @"127\user1"));
             Assert.False(AD.IsExist(ds, @"127\nobody"));
             Assert.False(AD.IsExist(ds, "user1"));
+            // the typed name is matched as it is, not as a pattern
+            Assert.False(AD.IsExist(ds, @"127\user*"));
             Assert.Equal(new[] { "admin", "user1", "user2" }, AD.GetAccounts(ds).OrderBy(a => a));
         }
 

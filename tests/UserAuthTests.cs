@@ -20,6 +20,7 @@ namespace Tests
             HttpContext context = Site.Context();
             UserAuth.SetCookie("admin", Security.Encryptor("admin"));
             string cookie = context.Response.Cookies["LoginInfo"].Value;
+            Assert.True(context.Response.Cookies["LoginInfo"].HttpOnly);
 
             context = Site.Context("default.aspx", "LoginInfo=" + cookie);
             context.Application["Online"] = null;
@@ -36,9 +37,9 @@ namespace Tests
         }
 
         [Fact]
-        public void CookieWithAnotherPasswordOrFromAnotherAddressIsRefused()
+        public void CookieWithAnotherPasswordFromAnotherAddressOrOfNoAccountIsRefused()
         {
-            foreach (string info in new[] { Site.LoginInfo("admin", Security.Encryptor("wrong")),
+            foreach (string info in new[] { Site.LoginInfo("admin", Security.Encryptor("wrong")), Site.LoginInfo("deleted" + Guid.NewGuid().ToString("N"), "x"),
                 Security.Encryptor("<UserInfo><IP>10.0.0.9</IP><Account>admin</Account><PW>" + Security.Encryptor("admin") + "</PW></UserInfo>") })
             {
                 HttpContext context = Site.Context("default.aspx", "LoginInfo=" + info);

@@ -20,17 +20,17 @@ namespace eAIWeb.BO
         {
             try
             {
-                DirectoryEntry domainDS = new DirectoryEntry(
+                using (DirectoryEntry domainDS = new DirectoryEntry(
                                                 string.Format("LDAP://{0}",domain),
                                                 account,
                                                 pwd
-                                                );
+                                                ))
+                using (DirectorySearcher searchDS = new DirectorySearcher(domainDS))
+                {
+                    searchDS.FindOne();
 
-                DirectorySearcher searchDS = new DirectorySearcher(domainDS);
-
-                searchDS.FindOne();
-                
-                return true;
+                    return true;
+                }
             }
             catch
             {
@@ -45,7 +45,7 @@ namespace eAIWeb.BO
         public static string GetDomain()
         {
             SysSetInfo.SysSet set = SysSetInfo.GetSysSet();
-            return set.ADDomain.Substring(0,set.ADDomain.IndexOf("."));
+            return set.ADDomain.Split('.')[0];
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace eAIWeb.BO
             {
                 DirectorySearcher searchDS = (DirectorySearcher)directorySearcher;
 
-                searchDS.Filter = string.Format("(SAMAccountName={0})", adAccount.Substring(adDomain.Length));
+                searchDS.Filter = string.Format("(SAMAccountName={0})", adAccount.Substring(adDomain.Length).Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00"));
 
                 if (searchDS.FindOne() != null)
                 {
@@ -125,12 +125,16 @@ namespace eAIWeb.BO
             DirectorySearcher searchDS = (DirectorySearcher)directorySearcher;
             
             searchDS.Filter = "(objectCategory=User)";
+            searchDS.PageSize = 1000;
 
             List<string> accountList = new List<string>();
 
-            foreach (SearchResult result in searchDS.FindAll())
+            using (SearchResultCollection results = searchDS.FindAll())
             {
-                accountList.Add(result.GetDirectoryEntry().Properties["SAMAccountName"].Value.ToString());
+                foreach (SearchResult result in results)
+                {
+                    accountList.Add(result.GetDirectoryEntry().Properties["SAMAccountName"].Value.ToString());
+                }
             }
 
             return accountList;

@@ -17,7 +17,7 @@ namespace eAIWeb.BO
         public static string GetClientIP()
         {
             string ip = HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"].ToString();
-            if (!String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_VIA"]) && !String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"]))
+            if (HttpContext.Current.Request.IsLocal && !String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_VIA"]) && !String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"]))
             {
                 ip = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
             }
@@ -48,6 +48,8 @@ namespace eAIWeb.BO
 
             HttpCookie cookie = new HttpCookie("LoginInfo");
             cookie.Value = Security.Encryptor(xe.OuterXml);
+            cookie.HttpOnly = true;
+            cookie.Secure = HttpContext.Current.Request.IsSecureConnection;
             HttpContext.Current.Response.Cookies.Add(cookie);
         }
 
@@ -58,14 +60,21 @@ namespace eAIWeb.BO
                 String cookieVal = Security.Decryptor(HttpContext.Current.Request.Cookies["LoginInfo"].Value);
                 if (!String.IsNullOrEmpty(cookieVal.Trim()))
                 {
-                    String[] userInfo = new String[3];
-                    XmlDocument d = new XmlDocument();
-                    d.XmlResolver = null;
-                    d.LoadXml(cookieVal);
-                    userInfo[0] = d.SelectSingleNode("/UserInfo/IP").InnerText;
-                    userInfo[1] = d.SelectSingleNode("/UserInfo/Account").InnerText;
-                    userInfo[2] = d.SelectSingleNode("/UserInfo/PW").InnerText;
-                    return userInfo;
+                    try
+                    {
+                        String[] userInfo = new String[3];
+                        XmlDocument d = new XmlDocument();
+                        d.XmlResolver = null;
+                        d.LoadXml(cookieVal);
+                        userInfo[0] = d.SelectSingleNode("/UserInfo/IP").InnerText;
+                        userInfo[1] = d.SelectSingleNode("/UserInfo/Account").InnerText;
+                        userInfo[2] = d.SelectSingleNode("/UserInfo/PW").InnerText;
+                        return userInfo;
+                    }
+                    catch
+                    {
+                        return null;
+                    }
                 }
                 return null;
             }
@@ -81,7 +90,7 @@ namespace eAIWeb.BO
                 {
                     AuthPO po = new AuthPO();
                     DataTable dt = po.GetUserByAcunt(userInfo[1]);
-                    if (dt.Rows[0]["Password"].ToString() == userInfo[2])
+                    if (dt.Rows.Count > 0 && dt.Rows[0]["Password"].ToString() == userInfo[2])
                     {
                         //紀錄在線狀態 使用者清單
                         HttpContext.Current.Application.Lock();

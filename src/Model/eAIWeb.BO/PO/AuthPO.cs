@@ -123,7 +123,7 @@ namespace eAIWeb.BO.PO
 		{
 			string IP = HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"].ToString();
 
-			if (!String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_VIA"])
+			if (HttpContext.Current.Request.IsLocal && !String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_VIA"])
 			  && !String.IsNullOrEmpty(HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"]))
 			{
 				IP = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();

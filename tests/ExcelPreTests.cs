@@ -1,6 +1,9 @@
 using System.Data;
 using System.IO;
+using System.Linq;
 using eAIWeb.BO;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using Xunit;
 
 namespace Tests
@@ -14,7 +17,7 @@ namespace Tests
             dt.Columns.Add("Name");
             dt.Columns.Add("Seq");
             dt.Rows.Add("1", "系統管理", "3");
-            dt.Rows.Add("2", "Menu", "10");
+            dt.Rows.Add("2", "<b>Menu</b>", "10");
             return dt;
         }
 
@@ -38,7 +41,33 @@ namespace Tests
         {
             Assert.Equal("<table class='auto-table' BORDER=1 ><tr><th>ROWID</th><th>Name</th><th>Seq</th></tr>"
                 + "<tr><td nowrap>1</td><td nowrap>系統管理</td><td nowrap>3</td></tr>"
-                + "<tr><td nowrap>2</td><td nowrap>Menu</td><td nowrap>10</td></tr></table>", ExcelPre.DataTableToHTML(Table()));
+                + "<tr><td nowrap>2</td><td nowrap>&lt;b&gt;Menu&lt;/b&gt;</td><td nowrap>10</td></tr></table>", ExcelPre.DataTableToHTML(Table()));
+        }
+
+        // a sheet as people make it: a title above the header, the table from column B, an empty row, formula results
+        [Fact]
+        public void SheetReadsFromTheHeaderRowAndColumnSkippingEmptyRowsWithFormulaResults()
+        {
+            HSSFWorkbook wb = new HSSFWorkbook();
+            ISheet sheet = wb.CreateSheet("S");
+            sheet.CreateRow(0).CreateCell(0).SetCellValue("Report");
+            IRow row = sheet.CreateRow(1);
+            row.CreateCell(1).SetCellValue("Name");
+            row.CreateCell(2).SetCellValue("Total");
+            row = sheet.CreateRow(2);
+            row.CreateCell(1).SetCellValue("a");
+            row.CreateCell(2).SetCellFormula("1+1");
+            row = sheet.CreateRow(4);
+            row.CreateCell(1).SetCellFormula("\"b\"&\"c\"");
+            row.CreateCell(2).SetCellFormula("1/0");
+            HSSFFormulaEvaluator.EvaluateAllFormulaCells(wb);
+            MemoryStream xls = new MemoryStream();
+            wb.Write(xls);
+            foreach (DataTable dt in new[] { ExcelPre.RenderDataTableFromExcel(new MemoryStream(xls.ToArray()), "S", 1), ExcelPre.RenderDataTableFromExcel(new MemoryStream(xls.ToArray()), 0, 1) })
+            {
+                Assert.Equal(new[] { "Name", "Total" }, dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { "a", "2", "bc", "#DIV/0!" }, dt.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).Select(v => v.ToString()));
+            }
         }
     }
 }

@@ -266,6 +266,7 @@ namespace Tests
             Assert.Equal(new[] { "G", "G", "R", "U" }, new[] { byGroup, bySub, byRole, byUser }.Select(f => Row(list, f)["Control_Type"]));
             Assert.Single(sysPermissionPO.getFunctionData(byRole.ToString(), user.ToString(), "U").Rows);
             Assert.Empty(sysPermissionPO.getFunctionData(none.ToString(), user.ToString(), "U").Rows);
+            Assert.Equal(new[] { 1, 1, 1, 1, 0 }, new[] { byGroup, bySub, byRole, byUser, none }.Select(f => sysPermissionPO.checkPrem(user.ToString(), f.ToString())));
 
             // a group's tree shows its sub-groups' grants by their name, and a sub-group doesn't see its parent's
             Assert.Equal(new object[] { "G" + u, "S" + u }, new[] { byGroup, bySub }.Select(f => Row(sysMenuPO.GetPremList(group.ToString(), "G"), f)["Group_Name"]));

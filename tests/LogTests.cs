@@ -50,6 +50,15 @@ namespace Tests
             Assert.Matches(Stamp + "Other_Error no one$", Assert.Single(Added(() => Log.WriteEntry("no one"))));
         }
 
+        // requests that fail at the same time each get their line
+        [Fact]
+        public void EntriesWrittenAtTheSameTimeAreAllKept()
+        {
+            HttpContext context = HttpContext.Current;
+            string[] lines = Added(() => System.Threading.Tasks.Parallel.For(0, 200, i => { HttpContext.Current = context; Log.WriteEntry("together " + i); }));
+            Assert.Equal(200, lines.Count(l => Regex.IsMatch(l, Stamp + "Other_Error together \\d+$")));
+        }
+
         static DataTable Queued(string subject)
         {
             DBAccess db = new DBAccess();

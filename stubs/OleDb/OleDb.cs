@@ -1,8 +1,10 @@
 // Stand-in for System.Data.OleDb, which Mono leaves unimplemented ("OleDb is not implemented").
 // Only the members that eAIWeb.BO.SybaseAccess calls. Compiled into eAIWeb.dll (a source type wins
 // over System.Data's, warning CS0436); each call is handed on to Mono's System.Data.SqlClient, which
-// reaches the SQL Server stand-in (stubs/SqlServer) serving the ERP catalog.
+// reaches the SQL Server stand-in (stubs/SqlServer) serving the ERP catalog. Parameters bind by
+// position, as OLE DB binds them: the n-th one added takes the n-th name that the SQL holds.
 using System.Data.SqlClient;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace System.Data.OleDb
@@ -103,9 +105,19 @@ namespace System.Data.OleDb
 
         public OleDbParameterCollection Parameters { get { return new OleDbParameterCollection(Inner.Parameters); } }
 
-        public object ExecuteScalar() { return Inner.ExecuteScalar(); }
+        public object ExecuteScalar() { return Bound().ExecuteScalar(); }
 
-        public int ExecuteNonQuery() { return Inner.ExecuteNonQuery(); }
+        public int ExecuteNonQuery() { return Bound().ExecuteNonQuery(); }
+
+        internal SqlCommand Bound()
+        {
+            string[] names = Regex.Matches(Inner.CommandText, @"@\w+").Cast<Match>().Select(m => m.Value).Distinct().ToArray();
+            for (int i = 0; i < Inner.Parameters.Count && i < names.Length; i++)
+            {
+                Inner.Parameters[i].ParameterName = names[i];
+            }
+            return Inner;
+        }
 
         public void Dispose() { Inner.Dispose(); }
     }
@@ -114,7 +126,7 @@ namespace System.Data.OleDb
     {
         private readonly SqlDataAdapter inner;
 
-        public OleDbDataAdapter(OleDbCommand command) { inner = new SqlDataAdapter(command.Inner); }
+        public OleDbDataAdapter(OleDbCommand command) { inner = new SqlDataAdapter(command.Bound()); }
 
         public int Fill(DataTable table) { return inner.Fill(table); }
 

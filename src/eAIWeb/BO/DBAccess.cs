@@ -133,25 +133,27 @@ namespace eAIWeb.BO
         {
             try
             {
-                SqlConnection conn = new SqlConnection(this.conn);
-
-                conn.Open();
-
-                SqlCommand cmd = new SqlCommand();
-
-                foreach (string key in ht.Keys)
+                using (SqlConnection conn = new SqlConnection(this.conn))
                 {
-                    cmd.Parameters.AddWithValue(key, ht[key]);
+                    conn.Open();
+
+                    using (SqlCommand cmd = new SqlCommand())
+                    {
+                        foreach (string key in ht.Keys)
+                        {
+                            cmd.Parameters.AddWithValue(key, ht[key]);
+                        }
+
+                        cmd.CommandText = sql;
+                        cmd.Connection = conn;
+
+                        object temp = cmd.ExecuteScalar();
+
+                        conn.Close();
+
+                        return temp;
+                    }
                 }
-
-                cmd.CommandText = sql;
-                cmd.Connection = conn;
-
-                object temp = cmd.ExecuteScalar();
-
-                conn.Close();
-
-                return temp;
             }
             catch (Exception ex)
             {
@@ -323,7 +325,10 @@ namespace eAIWeb.BO
                 {
                     //當交易建立失敗，且此次交易連線是正常時，進行關閉連線、釋放此次交易所使用的資料庫連線
                     tempConn.Close();
-                    this.sqlCommand.Dispose();
+                    if (this.sqlCommand != null)
+                    {
+                        this.sqlCommand.Dispose();
+                    }
                 }
 
                 Log.WriteEntry(ex.Message);
@@ -336,22 +341,27 @@ namespace eAIWeb.BO
         /// </summary>
         public void Commit()
         {
-            if (this.SqlTransaction != null)
+            try
             {
-                this.SqlTransaction.Commit();
+                if (this.SqlTransaction != null)
+                {
+                    this.SqlTransaction.Commit();
+                }
             }
-
-            if (this.SqlConnection != null)
+            finally
             {
-                this.SqlConnection.Close();
-            }
+                if (this.SqlConnection != null)
+                {
+                    this.SqlConnection.Close();
+                }
 
-            sqlConnection = null;
-            sqlTransaction = null;
+                sqlConnection = null;
+                sqlTransaction = null;
 
-            if (this.sqlCommand != null)
-            {
-                this.sqlCommand.Dispose();
+                if (this.sqlCommand != null)
+                {
+                    this.sqlCommand.Dispose();
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
+using System.Web;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
@@ -24,22 +25,30 @@ namespace eAIWeb.BO
                 DataColumn column = new DataColumn(headerRow.GetCell(j) == null ? string.Format("Col{0}",j): headerRow.GetCell(j).StringCellValue);
                 table.Columns.Add(column);
             }
-            for (int i = (sheet.FirstRowNum + 1); i <= sheet.LastRowNum; i++)
+            for (int i = (HeaderRowIndex + 1); i <= sheet.LastRowNum; i++)
             {
                 IRow row = sheet.GetRow(i);
+                if (row == null)
+                {
+                    continue;
+                }
                 DataRow dataRow = table.NewRow();
 
-                for (int j = row.FirstCellNum; j < cellCount; j++)
+                for (int j = headerRow.FirstCellNum; j < cellCount; j++)
                 {
                     if (row.GetCell(j) != null)
                     {
+                        if (row.GetCell(j).CellType == CellType.Formula && row.GetCell(j).CachedFormulaResultType != CellType.Numeric)
+                        {
+                            row.GetCell(j).SetCellType(CellType.String);//文字、錯誤或布林的公式結果轉為其文字
+                        }
                         if (row.GetCell(j).CellType == CellType.Formula)
                         {
-                            dataRow[j] = row.GetCell(j).NumericCellValue;
+                            dataRow[j - headerRow.FirstCellNum] = row.GetCell(j).NumericCellValue;
                         }
                         else
                         {
-                            dataRow[j] = row.GetCell(j).ToString();
+                            dataRow[j - headerRow.FirstCellNum] = row.GetCell(j).ToString();
                         }
                     }
                        
@@ -68,22 +77,30 @@ namespace eAIWeb.BO
                 DataColumn column = new DataColumn(headerRow.GetCell(j) == null ? string.Format("Col{0}", j) : headerRow.GetCell(j).StringCellValue);
                 table.Columns.Add(column);
             }
-            for (int i = (sheet.FirstRowNum + 1); i <= sheet.LastRowNum; i++)
+            for (int i = (HeaderRowIndex + 1); i <= sheet.LastRowNum; i++)
             {
                 IRow row = sheet.GetRow(i);
+                if (row == null)
+                {
+                    continue;
+                }
                 DataRow dataRow = table.NewRow();
 
-                for (int j = row.FirstCellNum; j < cellCount; j++)
+                for (int j = headerRow.FirstCellNum; j < cellCount; j++)
                 {
                     if (row.GetCell(j) != null)
                     {
+                        if (row.GetCell(j).CellType == CellType.Formula && row.GetCell(j).CachedFormulaResultType != CellType.Numeric)
+                        {
+                            row.GetCell(j).SetCellType(CellType.String);//文字、錯誤或布林的公式結果轉為其文字
+                        }
                         if (row.GetCell(j).CellType == CellType.Formula)
                         {
-                            dataRow[j] = row.GetCell(j).NumericCellValue;
+                            dataRow[j - headerRow.FirstCellNum] = row.GetCell(j).NumericCellValue;
                         }
                         else
                         {
-                            dataRow[j] = row.GetCell(j).ToString();
+                            dataRow[j - headerRow.FirstCellNum] = row.GetCell(j).ToString();
                         }
                     }
                        
@@ -111,7 +128,7 @@ namespace eAIWeb.BO
             for (int columnIndex = 0; columnIndex <= dt.Columns.Count - 1; columnIndex++)
             {
                 temp += "<th>";
-                temp += dt.Columns[columnIndex].ColumnName;
+                temp += HttpUtility.HtmlEncode(dt.Columns[columnIndex].ColumnName);
                 temp += "</th>";
             }
             temp += "</tr>";
@@ -123,7 +140,7 @@ namespace eAIWeb.BO
                 for (int columnIndex = 0; columnIndex <= dt.Columns.Count - 1; columnIndex++)
                 {
                     temp += "<td nowrap>";
-                    temp += dt.Rows[rowIndex][columnIndex];
+                    temp += HttpUtility.HtmlEncode(dt.Rows[rowIndex][columnIndex].ToString());
                     temp += "</td>";
                 }
                 temp += "</tr>";

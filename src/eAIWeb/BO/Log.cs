@@ -8,6 +8,8 @@ namespace eAIWeb.BO
 {
     public class Log
     {
+        private static readonly object logLock = new object();
+
         /// <summary>
         /// 寫log
         /// </summary>
@@ -30,14 +32,17 @@ namespace eAIWeb.BO
                                         
                     if (HttpContext.Current.Session != null && HttpContext.Current.Session["Acunt"] != null)
                     {
-                        msg = string.Format("{0} {1} {2}",DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"), HttpContext.Current.Session["Acunt"], msg);
+                        msg = string.Format("{0} {1} {2}",DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"), HttpContext.Current.Session["Acunt"], msg);
                     }
                     else
                     {
-                        msg = string.Format("{0} {1} {2}", DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"), "Other_Error", msg);
+                        msg = string.Format("{0} {1} {2}", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"), "Other_Error", msg);
                     }
 
-                   File.AppendAllText(HttpContext.Current.Server.MapPath(string.Format("~/Log/{0}/{1}/{2}.txt",sDateTime.Substring(0, 4), sDateTime.Substring(4, 2), sDateTime)), msg + Environment.NewLine);
+                   lock (logLock)
+                   {
+                       File.AppendAllText(HttpContext.Current.Server.MapPath(string.Format("~/Log/{0}/{1}/{2}.txt",sDateTime.Substring(0, 4), sDateTime.Substring(4, 2), sDateTime)), msg + Environment.NewLine);
+                   }
                
         }
 
@@ -82,20 +87,22 @@ namespace eAIWeb.BO
 
             try
             {
-                MailMessage MyMail = new MailMessage(sWebSystemMail, sSystemMail, Subject, Content1);
-                MyMail.IsBodyHtml = true;
-                SmtpClient MySmtp = new SmtpClient(sSMTP);
-                MyMail.Subject = Subject;
-                MyMail.Body = Content1;
-               
-                if (bEnableAuth)
+                using (MailMessage MyMail = new MailMessage(sWebSystemMail, sSystemMail, Subject, Content1))
+                using (SmtpClient MySmtp = new SmtpClient(sSMTP))
                 {
-                    MySmtp.Credentials = new NetworkCredential(sMailUser, sMailPWD);
-                }
+                    MyMail.IsBodyHtml = true;
+                    MyMail.Subject = Subject;
+                    MyMail.Body = Content1;
 
-                MySmtp.DeliveryMethod = SmtpDeliveryMethod.Network;
-                MySmtp.Port = 25;
-                MySmtp.Send(MyMail);
+                    if (bEnableAuth)
+                    {
+                        MySmtp.Credentials = new NetworkCredential(sMailUser, sMailPWD);
+                    }
+
+                    MySmtp.DeliveryMethod = SmtpDeliveryMethod.Network;
+                    MySmtp.Port = 25;
+                    MySmtp.Send(MyMail);
+                }
             }
             catch (Exception ex)
             {

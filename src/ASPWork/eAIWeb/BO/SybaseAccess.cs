@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Data;
 using System.Text;
 using System.Web.Configuration;
@@ -14,16 +15,16 @@ namespace eAIWeb.BO
 
         public SybaseAccess()
         {
-            ht = new Hashtable();
+            ht = new OrderedDictionary();
         }
         public SybaseAccess(string connstring)
         {
-            ht = new Hashtable();
+            ht = new OrderedDictionary();
             this.conn = connstring;
         }
         public SybaseAccess(string server, string databaseName, string userID, string password)
         {
-            ht = new Hashtable();
+            ht = new OrderedDictionary();
             this.conn = string.Format("Provider=ASEOLEDB;Data Source={0};User ID={2};Password={3};Initial Catalog={1}", server, databaseName, userID, password);
         }
 
@@ -37,7 +38,7 @@ namespace eAIWeb.BO
         }
 
         #region 參數
-        private Hashtable ht;
+        private OrderedDictionary ht;//OLE DB依位置繫結參數,須保持加入的順序
         public void ClearParameter()
         {
             ht.Clear();
@@ -95,18 +96,20 @@ namespace eAIWeb.BO
         {
             try
             {
-                OleDbConnection conn = new OleDbConnection(this.conn);
-                conn.Open();
-                OleDbCommand cmd = new OleDbCommand();
-                foreach (string parm in ht.Keys)
-                    cmd.Parameters.AddWithValue(parm, ht[parm]);
-                cmd.CommandText = sql;
-                cmd.Connection = conn;
+                using (OleDbConnection conn = new OleDbConnection(this.conn))
+                using (OleDbCommand cmd = new OleDbCommand())
+                {
+                    conn.Open();
+                    foreach (string parm in ht.Keys)
+                        cmd.Parameters.AddWithValue(parm, ht[parm]);
+                    cmd.CommandText = sql;
+                    cmd.Connection = conn;
 
-                object returnVal = cmd.ExecuteScalar();
+                    object returnVal = cmd.ExecuteScalar();
 
-                conn.Close();
-                return returnVal;
+                    conn.Close();
+                    return returnVal;
+                }
             }
             catch (Exception Ex)
             {
@@ -242,7 +245,8 @@ namespace eAIWeb.BO
                 if (myConnection != null && myConnection.State != ConnectionState.Closed)
                 {
                     myConnection.Close();
-                    sqlCommand.Dispose();
+                    if (sqlCommand != null)
+                        sqlCommand.Dispose();
                 }
                 Log.WriteEntry(Ex.Message);
                 throw Ex;
@@ -254,17 +258,22 @@ namespace eAIWeb.BO
         /// </summary>
         public void Commit()
         {
-            if (this.SqlTransaction != null)
-                this.SqlTransaction.Commit();
+            try
+            {
+                if (this.SqlTransaction != null)
+                    this.SqlTransaction.Commit();
+            }
+            finally
+            {
+                if (this.SqlConnection != null)
+                    this.SqlConnection.Close();
 
-            if (this.SqlConnection != null)
-                this.SqlConnection.Close();
+                sqlConnection = null;
+                sqlTransaction = null;
 
-            sqlConnection = null;
-            sqlTransaction = null;
-
-            if (sqlCommand != null)
-                sqlCommand.Dispose();
+                if (sqlCommand != null)
+                    sqlCommand.Dispose();
+            }
         }
         /// <summary>
         /// 捨棄交易

@@ -282,9 +282,14 @@ namespace eAIWeb.BO.PO
 
         public static int checkPrem(string User_ID, string Function_ID)
         {
-            string sql = @"select count(distinct Function_ID) as num from sysPermission where Control_ID in (
-                            select Group_ID from sysUser where ID = @User_ID
-                            union select Role_ID from sysUser where ID = @User_ID )
+            string sql = @"with tempTable (Group_ID) as (SELECT Group_ID from sysGroup where Group_ID = (SELECT top 1 Group_ID from sysUser where ID = @User_ID)
+                            union all SELECT a.Group_ID from sysGroup a inner join tempTable b on a.Parent_Group_ID = b.Group_ID
+                            ) select Group_ID into #sysGroup from tempTable;
+                            with tempTable (Role_ID) as (SELECT Role_ID from sysRole where Role_ID = (SELECT top 1 Role_ID from sysUser where ID = @User_ID)
+                            union all SELECT a.Role_ID from sysRole a inner join tempTable b on a.Parent_Role_ID = b.Role_ID
+                            ) select Role_ID into #sysRole from tempTable
+                            select count(distinct Function_ID) as num from sysPermission where (Control_ID in (select Group_ID from #sysGroup)
+                            or Control_ID in (select Role_ID from #sysRole) or Control_ID = @User_ID )
                             and Function_ID = @Function_ID";
             DBAccess objDB = new DBAccess();
             objDB.AddParameter("@Function_ID", Function_ID);

@@ -119,12 +119,12 @@ namespace eAIWeb.BO.PO
             }
             if (!string.IsNullOrEmpty(StartTime.Trim()))
             {
-                strs.AppendFormat(" and Time > @StartTime ");
+                strs.AppendFormat(" and Time >= @StartTime ");
                 access.AddParameter("@StartTime", StartTime.Trim());
             }
             if (!string.IsNullOrEmpty(EndTime.Trim()))
             {
-                strs.AppendFormat(" and Time < @EndTime ");
+                strs.AppendFormat(" and Time <= @EndTime ");
                 access.AddParameter("@EndTime", EndTime.Trim());
             }
             object obj = access.DBExecuteScalar(strs.ToString());

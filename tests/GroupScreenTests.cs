@@ -133,7 +133,7 @@ namespace Tests
             using (TestRows t = new TestRows())
             {
                 t.Group(name: "N" + t.Sfx);
-                Browser b = UserWith(t, Page, false, true, true);
+                Browser b = UserWithoutAddRight(t, Page);
                 b.Get(Page);
                 SelectNode(b, "TreeView1", "N" + t.Sfx);
                 Click(b, "btnEdit", "修改");

@@ -117,7 +117,7 @@ namespace Tests
             using (TestRows t = new TestRows())
             {
                 t.Menu("N" + t.Sfx, mobile: true);
-                Browser b = UserWith(t, "/Mobile/MenuM.aspx", false, true, true);
+                Browser b = UserWithoutAddRight(t, "/Mobile/MenuM.aspx");
                 b.Get("/Mobile/MenuM.aspx");
                 SelectNode(b, "TreeView1", "N" + t.Sfx);
                 Click(b, "btnEdit", "修改");

@@ -84,12 +84,11 @@ namespace Tests
             return !Regex.Match(html, "<input[^>]*name=\"" + Regex.Escape(P + button) + "\"[^>]*>").Value.Contains("disabled=\"disabled\"");
         }
 
-        /// <summary>A browser signed in (remember-me cookie) as a new user of t, granted the page (a sysMenu path) with these rights.</summary>
-        internal static Browser UserWith(TestRows t, string path, bool add, bool modify, bool delete)
+        /// <summary>A browser signed in (remember-me cookie) as a new user of t, granted the page (a sysMenu path) to modify and delete but not to add.</summary>
+        internal static Browser UserWithoutAddRight(TestRows t, string path)
         {
             Guid user = t.User(null, null);
-            Exec("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, New_Flag, Modify_Flag, Delete_Flag) SELECT Function_ID, @p0, 'U', @p1, @p2, @p3 FROM sysMenu WHERE Path = @p4",
-                user, add, modify, delete, path);
+            Exec("INSERT INTO sysPermission (Function_ID, Control_ID, Control_Type, Modify_Flag, Delete_Flag) SELECT Function_ID, @p0, 'U', 1, 1 FROM sysMenu WHERE Path = @p1", user, path);
             t.UndoSql("DELETE FROM sysPermission WHERE Control_ID = @C", "@C", user);
             return new Browser(Site.LoginInfo("u" + t.Sfx, "x"));
         }

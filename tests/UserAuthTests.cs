@@ -37,9 +37,10 @@ namespace Tests
         }
 
         [Fact]
-        public void CookieWithAnotherPasswordFromAnotherAddressOrOfNoAccountIsRefused()
+        public void CookieWithAnotherPasswordFromAnotherAddressOrOfNoOrAStoppedAccountIsRefused()
         {
             foreach (string info in new[] { Site.LoginInfo("admin", Security.Encryptor("wrong")), Site.LoginInfo("deleted" + Guid.NewGuid().ToString("N"), "x"),
+                Site.LoginInfo("leaver", "FwhwAA79%mtkut7KGbeaKw=="),
                 Security.Encryptor("<UserInfo><IP>10.0.0.9</IP><Account>admin</Account><PW>" + Security.Encryptor("admin") + "</PW></UserInfo>") })
             {
                 HttpContext context = Site.Context("default.aspx", "LoginInfo=" + info);

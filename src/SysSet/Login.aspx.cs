@@ -77,7 +77,7 @@ namespace eAIWeb.Sys
             {
                 string domainUser = (string)Session["DomainUser"];
                 DataTable dtUser = AD.QueryAdAccount(domainUser);
-                if (dtUser != null && dtUser.Rows.Count > 0)
+                if (dtUser != null && dtUser.Rows.Count > 0 && bool.Parse(dtUser.Rows[0]["On_Work_Flag"].ToString().Trim()))
                 {
                     // 上線表
                     Application.Lock();

@@ -90,7 +90,7 @@ namespace eAIWeb.BO
                 {
                     AuthPO po = new AuthPO();
                     DataTable dt = po.GetUserByAcunt(userInfo[1]);
-                    if (dt.Rows.Count > 0 && dt.Rows[0]["Password"].ToString() == userInfo[2])
+                    if (dt.Rows.Count > 0 && bool.Parse(dt.Rows[0]["On_Work_Flag"].ToString().Trim()) && dt.Rows[0]["Password"].ToString() == userInfo[2])
                     {
                         //紀錄在線狀態 使用者清單
                         HttpContext.Current.Application.Lock();

@@ -1,1 +1,1 @@
-<%@ Application Codebehind="ASPWork/eAIWeb/Global.asax.cs" Inherits="eAIWeb.Sys.Global" Language="C#" %>
+<%@ Application Codebehind="Global.asax.cs" Inherits="eAIWeb.Sys.Global" Language="C#" %>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The site frame's menu and site map (WebCore MenuPO), named in the reader's language.</summary>
+    /// <summary>The site frame's menu and site map (eAIWeb.BO.PO.MenuPO), named in the reader's language.</summary>
     public class MenuTests
     {
         // no request: the settings are read as the hosted site's (the first read needs a request to have been made once)

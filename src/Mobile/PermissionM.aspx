@@ -1,4 +1,4 @@
-<%@ Page Title="eAIWeb" Language="C#" MasterPageFile="~/MasterPage/MasterPage.Master" AutoEventWireup="true" CodeBehind="../eAIWeb/Mobile/PermissionM.aspx.cs" Inherits="eAIWeb.Mobile.PermissionM" %>
+<%@ Page Title="eAIWeb" Language="C#" MasterPageFile="~/MasterPage/MasterPage.Master" AutoEventWireup="true" CodeBehind="PermissionM.aspx.cs" Inherits="eAIWeb.Mobile.PermissionM" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server"></asp:ScriptManager>
     <%-- the control types (role, group when licensed, user) come from sysPermissionPO.ddlControl_Type, which reads the licence --%>

@@ -1,4 +1,4 @@
-<%@ Page Title="eAIWeb" Language="C#" MasterPageFile="~/MasterPage/MasterPage.Master" AutoEventWireup="true" CodeBehind="../eAIWeb/Web/Sys/S003.aspx.cs" Inherits="eAIWeb.Sys.sysLanguage" %>
+<%@ Page Title="eAIWeb" Language="C#" MasterPageFile="~/MasterPage/MasterPage.Master" AutoEventWireup="true" CodeBehind="S003.aspx.cs" Inherits="eAIWeb.Sys.sysLanguage" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <script type="text/javascript">
         // The code-behind calls init() and $('[id$=maintenance-form]').dialog('open' / 'close'): the form is shown and hidden in place.

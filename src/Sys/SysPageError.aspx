@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="../BO/Base/SysPageError.aspx.cs" Inherits="eAIWeb.Sys.sysPageError" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="SysPageError.aspx.cs" Inherits="eAIWeb.Sys.sysPageError" %>
 <!DOCTYPE html>
 <html xmlns="http://www.w3.org/1999/xhtml">
 <head runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="../BO/Base/SysPageNoFind.aspx.cs" Inherits="eAIWeb.Sys.syspageNoffind" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="SysPageNoFind.aspx.cs" Inherits="eAIWeb.Sys.syspageNoffind" %>
 <!DOCTYPE html>
 <html xmlns="http://www.w3.org/1999/xhtml">
 <head runat="server">

@@ -210,7 +210,7 @@ namespace eAIWeb.BO
                 else
                 {
                     //使用begintransaction 方式
-                    SqlCommand.CommandText = sql.ToString();
+                    SqlCommand.CommandText = sql;
                     sqlCommand.Parameters.Clear();
 
                     foreach (string s in ht.Keys)

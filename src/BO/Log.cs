@@ -69,9 +69,7 @@ namespace eAIWeb.BO
                 dbAccess.AddParameter("@ref",HttpContext.Current.Session["Acunt"].ToString().Trim());
             }
 
-            int rowsEffected = dbAccess.ExecuteNonQuery(strSQL);
-
-            return rowsEffected;
+            return dbAccess.ExecuteNonQuery(strSQL);
         }       
 
         public static void LogtoMail(string Subject, string Content1)

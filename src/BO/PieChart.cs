@@ -16,8 +16,8 @@ namespace eAIWeb.BO
 			//設計表單參數
 			//width: 表單的寬度
 			//height: 表單的高度
-			Chart1.Width = (Unit)Width;
-			Chart1.Height = (Unit)Height;
+			Chart1.Width = Width;
+			Chart1.Height = Height;
 			Chart1.ChartAreas.Clear();
 			Chart1.Series.Clear();
 

@@ -330,7 +330,7 @@ namespace eAIWeb.BO
 
             if (WebConfigurationManager.AppSettings[key] != null)
             {
-                value = ((string)WebConfigurationManager.AppSettings[key]).Trim();
+                value = WebConfigurationManager.AppSettings[key].Trim();
             }
             return value;
         }
@@ -340,7 +340,7 @@ namespace eAIWeb.BO
             string value = "";
             if (WebConfigurationManager.AppSettings[key] != null)
             {
-                value = Security.Decryptor(((string)WebConfigurationManager.AppSettings[key]).Trim());
+                value = Security.Decryptor(WebConfigurationManager.AppSettings[key].Trim());
             }
             return value;
         }

@@ -67,7 +67,7 @@ namespace eAIWeb.BO.PO
 			DB.AddParameter("@CultureValue", CultureValue);
 			DB.AddParameter("@Text", Text);
 
-			return System.Convert.ToInt32(DB.ExecuteNonQuery(sql));
+			return DB.ExecuteNonQuery(sql);
 		}
 
 		public static void UpdateData(string CultureValue, string CultureText)
@@ -92,7 +92,7 @@ namespace eAIWeb.BO.PO
 			DB.AddParameter("@KeyValue", KeyValue);
 			DB.AddParameter("@CultureValue", CultureValue);
 			DB.AddParameter("@Text", Text);
-			return System.Convert.ToInt32(DB.ExecuteNonQuery(sql));
+			return DB.ExecuteNonQuery(sql);
 
 		}
 
@@ -120,12 +120,12 @@ namespace eAIWeb.BO.PO
 
 			DB.BeginTransaction();
 
-			foreach (string CMVA in cutData)
+			foreach (string cultureValue in cutData)
 			{
-				if (!string.IsNullOrEmpty(CMVA))
+				if (!string.IsNullOrEmpty(cultureValue))
 				{
 					DB.ClearParameter();
-					DB.AddParameter("@CultureValue", CMVA);
+					DB.AddParameter("@CultureValue", cultureValue);
 					DB.ExecuteNonQuery(sql);
 				}
 			}
@@ -146,13 +146,13 @@ namespace eAIWeb.BO.PO
 
 			DB.BeginTransaction();
 
-			foreach (string CMVA in cutData)
+			foreach (string cultureValue in cutData)
 			{
-				if (!string.IsNullOrEmpty(CMVA))
+				if (!string.IsNullOrEmpty(cultureValue))
 				{
 					DB.ClearParameter();
 					DB.AddParameter("@KeyValue", KeyValue);
-					DB.AddParameter("@CultureValue", CMVA);
+					DB.AddParameter("@CultureValue", cultureValue);
 					DB.ExecuteNonQuery(sql);
 				}
 			}

@@ -66,7 +66,7 @@ namespace eAIWeb.BO.PO
 		/// <returns>int</returns>
 		public static int AddData(string userID, DataTable table)
 		{
-			int isOk = 0;
+			int count = 0;
 			DBAccess DB = new DBAccess();
 
 			string sql = @" INSERT INTO sysFavoritesMenu (User_ID, Function_ID, Seq)
@@ -81,12 +81,12 @@ namespace eAIWeb.BO.PO
 				DB.AddParameter("@Function_ID", row["Function_ID"]);
 				DB.AddParameter("@Seq", row["Seq"]);
 
-				isOk += DB.ExecuteNonQuery(sql);
+				count += DB.ExecuteNonQuery(sql);
 			}
 
 			DB.Commit();
 
-			return isOk;
+			return count;
 		}
 
 		/// <summary>
@@ -97,7 +97,7 @@ namespace eAIWeb.BO.PO
 		/// <returns>int</returns>
 		public static int DelData(string userID, DataTable table)
 		{
-			int isOk = 0;
+			int count = 0;
 			DBAccess DB = new DBAccess();
 
 			string sql = @"DELETE FROM sysFavoritesMenu 
@@ -112,12 +112,12 @@ namespace eAIWeb.BO.PO
 				DB.AddParameter("@User_ID", userID);
 				DB.AddParameter("@Function_ID", row["Function_ID"]);
 
-				isOk += DB.ExecuteNonQuery(sql);
+				count += DB.ExecuteNonQuery(sql);
 			}
 
 			DB.Commit();
 
-			return isOk;
+			return count;
 		}
 
 		/// <summary>

@@ -20,12 +20,12 @@ namespace eAIWeb.BO.PO
 		{
 			DBAccess DB = new DBAccess();
 			string sql = @"DELETE FROM sysGroup WHERE Group_ID = @Group_ID";
-			string[] CMVAD = Control_IDs.Split(',');
+			string[] groupIds = Control_IDs.Split(',');
 			DB.BeginTransaction();
-			foreach (string T in CMVAD)
+			foreach (string groupId in groupIds)
 			{
 				DB.ClearParameter();
-				DB.AddParameter("@Group_ID", T);
+				DB.AddParameter("@Group_ID", groupId);
 				DB.ExecuteNonQuery(sql);
 			}
 			DB.Commit();
@@ -74,10 +74,10 @@ namespace eAIWeb.BO.PO
 			string sql = @"select Group_Name as Text,Group_ID as Value from sysGroup";
 			DBAccess DB = new DBAccess();
 			DataTable table = DB.DBExecuteDataTable(sql);
-			DataRow rows = table.NewRow();
-			rows["Text"] = "";
-			rows["Value"] = DBNull.Value;
-			table.Rows.Add(rows);
+			DataRow row = table.NewRow();
+			row["Text"] = "";
+			row["Value"] = DBNull.Value;
+			table.Rows.Add(row);
 			return table;
 		}
 
@@ -86,10 +86,10 @@ namespace eAIWeb.BO.PO
 			string sql = @"select Role_Name as Text,Role_ID as Value from sysRole";
 			DBAccess DB = new DBAccess();
 			DataTable table = DB.DBExecuteDataTable(sql);
-			DataRow rows = table.NewRow();
-			rows["Text"] = "";
-			rows["Value"] = DBNull.Value;
-			table.Rows.Add(rows);
+			DataRow row = table.NewRow();
+			row["Text"] = "";
+			row["Value"] = DBNull.Value;
+			table.Rows.Add(row);
 			return table;
 		}
 

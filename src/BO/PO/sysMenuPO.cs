@@ -56,7 +56,7 @@ namespace eAIWeb.BO.PO
         {
             DBAccess objDB = new DBAccess();
             string strSQL = "DELETE FROM sysMenu where Function_ID = @Function_ID";
-            string delPrem = "DELETE FROM sysLanguageMenu where KeyValue = @KeyValue";
+            string delLanguage = "DELETE FROM sysLanguageMenu where KeyValue = @KeyValue";
             objDB.BeginTransaction();
             string[] str = datas.Split(',');
             foreach(string s in str)
@@ -67,7 +67,7 @@ namespace eAIWeb.BO.PO
             }
             objDB.ClearParameter();
             objDB.AddParameter("@KeyValue", KeyValue);
-            objDB.ExecuteNonQuery(delPrem);
+            objDB.ExecuteNonQuery(delLanguage);
             objDB.Commit();
         }
 
@@ -336,10 +336,10 @@ namespace eAIWeb.BO.PO
         public static DataTable GetPremList(string control_ID, string control_type)
         {
             DBAccess objDB = new DBAccess();
-            string hqlstr = "";
+            string sql = "";
             if (control_type == "U")
             {
-                hqlstr = @" with tempTable (Group_ID) as (select Group_ID
+                sql = @" with tempTable (Group_ID) as (select Group_ID
                             from sysGroup where Group_ID = (select top 1 Group_ID from sysUser where ID = @control_ID )
                             union all select a.Group_ID from sysGroup a inner join tempTable b on a.Parent_Group_ID=b.Group_ID  
                             ) select Group_ID into #sysGroup from tempTable order by Group_ID;
@@ -358,7 +358,7 @@ namespace eAIWeb.BO.PO
             }
             if (control_type == "G")
             {
-                hqlstr = @"with tempTable (Group_ID) as (select Group_ID from sysGroup where Group_ID = @control_ID
+                sql = @"with tempTable (Group_ID) as (select Group_ID from sysGroup where Group_ID = @control_ID
                            union all select a.Group_ID from sysGroup a inner join tempTable b on a.Parent_Group_ID=b.Group_ID  
                            ) select Group_ID into #sysGroup from tempTable order by Group_ID
 
@@ -368,7 +368,7 @@ namespace eAIWeb.BO.PO
             }
             if (control_type == "R")
             {
-                hqlstr = @"with tempTable (Role_ID) as (SELECT Role_ID FROM sysRole  where Role_ID = @Control_ID 
+                sql = @"with tempTable (Role_ID) as (SELECT Role_ID FROM sysRole  where Role_ID = @Control_ID 
                            union all SELECT a.Role_ID from sysRole a inner join tempTable b on a.Parent_Role_ID = b.Role_ID  
                            )select distinct Role_ID INTO #sysRole from tempTable order by Role_ID  
     
@@ -378,7 +378,7 @@ namespace eAIWeb.BO.PO
                            order by SysRole.Seq";
             }
             objDB.AddParameter("@control_ID", control_ID);
-            return objDB.DBExecuteDataTable(hqlstr);
+            return objDB.DBExecuteDataTable(sql);
         }
 
         /// <summary>

@@ -32,15 +32,15 @@ namespace eAIWeb.BO.PO
         }
 
 
-        public static int ADDdata(DataTable Function_ID, string Control_ID, string Control_Type, bool New_Flag, bool Delete_Flag, bool Modify_Flag, bool Export_Flag, string Create_ID)
+        public static int ADDdata(DataTable Function_IDdt, string Control_ID, string Control_Type, bool New_Flag, bool Delete_Flag, bool Modify_Flag, bool Export_Flag, string Create_ID)
         {
             int num = 0;
-            string hqlstr = @" INSERT INTO sysPermission (Function_ID,Control_ID,Control_Type,New_Flag,Delete_Flag,Modify_Flag,Export_Flag,Create_ID)
+            string sql = @" INSERT INTO sysPermission (Function_ID,Control_ID,Control_Type,New_Flag,Delete_Flag,Modify_Flag,Export_Flag,Create_ID)
                                 VALUES (@Function_ID, @Control_ID, @Control_Type, @New_Flag, @Delete_Flag, @Modify_Flag, @Export_Flag, @Create_ID)";
 
             DBAccess objDB = new DBAccess();
             objDB.BeginTransaction();
-            foreach (DataRow dr in Function_ID.Rows)
+            foreach (DataRow dr in Function_IDdt.Rows)
             {
                 objDB.ClearParameter();
                 objDB.AddParameter("@Function_ID", dr["Function_ID"].ToString().Trim());
@@ -51,7 +51,7 @@ namespace eAIWeb.BO.PO
                 objDB.AddParameter("@Modify_Flag", Modify_Flag);
                 objDB.AddParameter("@Export_Flag", Export_Flag);
                 objDB.AddParameter("@Create_ID", Create_ID);
-                num += objDB.ExecuteNonQuery(hqlstr);
+                num += objDB.ExecuteNonQuery(sql);
             }
             objDB.Commit();
             return num;
@@ -59,7 +59,7 @@ namespace eAIWeb.BO.PO
 
         public static int Editdata(DataTable Function_IDdt, string Control_ID, bool New_Flag, bool Delete_Flag, bool Modify_Flag, bool Export_Flag, string Modify_ID)
         {
-            string hqlstr = " UPDATE sysPermission SET New_Flag = @New_Flag , Delete_Flag = @Delete_Flag, Modify_Flag = @Modify_Flag, Export_Flag = @Export_Flag, Modify_ID = @Modify_ID WHERE Function_ID = @Function_ID AND Control_ID = @Control_ID ";
+            string sql = " UPDATE sysPermission SET New_Flag = @New_Flag , Delete_Flag = @Delete_Flag, Modify_Flag = @Modify_Flag, Export_Flag = @Export_Flag, Modify_ID = @Modify_ID WHERE Function_ID = @Function_ID AND Control_ID = @Control_ID ";
             int num = 0;
             DBAccess objDB = new DBAccess();
             objDB.BeginTransaction();
@@ -75,7 +75,7 @@ namespace eAIWeb.BO.PO
                     objDB.AddParameter("@Modify_Flag", Modify_Flag);
                     objDB.AddParameter("@Export_Flag", Export_Flag);
                     objDB.AddParameter("@Modify_ID", Modify_ID);
-                    num += objDB.ExecuteNonQuery(hqlstr);
+                    num += objDB.ExecuteNonQuery(sql);
                 }
             }
             objDB.Commit();
@@ -206,7 +206,6 @@ namespace eAIWeb.BO.PO
         public static DataTable getFunctionData(string Function_ID, string Control_ID, string type)
         {
         DBAccess objDB = new DBAccess();
-        DataTable dt = new DataTable();
         string sql = "";
         if (type == "U")
         {
@@ -246,8 +245,7 @@ namespace eAIWeb.BO.PO
         }
         objDB.AddParameter("@Control_ID", Control_ID);
         objDB.AddParameter("@Function_ID", Function_ID);
-        dt = objDB.DBExecuteDataTable(sql);
-        return dt;
+        return objDB.DBExecuteDataTable(sql);
         }
 
 

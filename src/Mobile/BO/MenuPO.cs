@@ -67,8 +67,8 @@ namespace eAIWeb.Mobile.BO
             string strSQL2 = "DELETE FROM sysLanguageMenu where KeyValue = @KeyValue";
             dba.BeginTransaction();
             //----删除菜单表
-            string[] dd = datas.Split(',');
-            foreach (string Function_ID in dd)
+            string[] functionIds = datas.Split(',');
+            foreach (string Function_ID in functionIds)
             {
                 dba.ClearParameter();
                 dba.AddParameter("@Function_ID", Function_ID);
@@ -240,10 +240,10 @@ namespace eAIWeb.Mobile.BO
             string strSQL = " select Name as Text,Function_ID as Value from MenuM where Path is null or Path = '' order by Seq";
             DBAccess dba = new DBAccess();
             DataTable dt = dba.DBExecuteDataTable(strSQL);
-            DataRow row2 = dt.NewRow();
-            row2["Text"] = "";
-            row2["Value"] = System.DBNull.Value;
-            dt.Rows.Add(row2);
+            DataRow row = dt.NewRow();
+            row["Text"] = "";
+            row["Value"] = System.DBNull.Value;
+            dt.Rows.Add(row);
             return dt;
         }
         #endregion
@@ -408,7 +408,6 @@ namespace eAIWeb.Mobile.BO
         public static DataTable getFunctionData(string Function_ID, string Control_ID, string type)
         {
             DBAccess dba = new DBAccess();
-            DataTable dt = new DataTable();
             string strSQL = "";
             if (type == "U")
             {
@@ -433,8 +432,7 @@ namespace eAIWeb.Mobile.BO
             }
             dba.AddParameter("@Control_ID", Control_ID);
             dba.AddParameter("@Function_ID", Function_ID);
-            dt = dba.DBExecuteDataTable(strSQL);
-            return dt;
+            return dba.DBExecuteDataTable(strSQL);
         }
         #endregion
         #region 权限相关
@@ -458,14 +456,14 @@ namespace eAIWeb.Mobile.BO
         /// <summary>
         /// 增加菜单权限
         /// </summary>
-        public static int ADDdata(DataTable Function_ID, string Control_ID, string Control_Type)
+        public static int ADDdata(DataTable Function_IDdt, string Control_ID, string Control_Type)
         {
             int result = 0;
             string strSQL = " INSERT INTO PermissionM (Function_ID,Control_ID,Control_Type)"
                           + "                                VALUES (@Function_ID, @Control_ID, @Control_Type)";
             DBAccess dba = new DBAccess();
             dba.BeginTransaction();
-            foreach (DataRow dr in Function_ID.Rows)
+            foreach (DataRow dr in Function_IDdt.Rows)
             {
                 dba.ClearParameter();
                 dba.AddParameter("@Function_ID", dr["Function_ID"].ToString().Trim());

@@ -85,14 +85,14 @@ namespace eAIWeb.Mobile
         private void CreateMenu()
         {
 
-            TreeNode ITem = new TreeNode();
+            TreeNode root = new TreeNode();
             TreeView1.Nodes.Clear();
-            ITem.Text = lblRoot.Text;
-            ITem.Value = "0";
-            ITem.NavigateUrl = "";
-            ITem.Target = "_Top";
+            root.Text = lblRoot.Text;
+            root.Value = "0";
+            root.NavigateUrl = "";
+            root.Target = "_Top";
             TreeView1.Nodes.Clear();
-            TreeView1.Nodes.Add(ITem);
+            TreeView1.Nodes.Add(root);
             DataTable dt = MenuPO.GetMenu();
             if (dt != null)
             {
@@ -102,7 +102,7 @@ namespace eAIWeb.Mobile
 
                     foreach (DataRow row in rows)
                     {
-                        CreateSubMenu(dt, row, ITem);
+                        CreateSubMenu(dt, row, root);
                     }
                 }
             }
@@ -111,29 +111,29 @@ namespace eAIWeb.Mobile
         private void CreateSubMenu(DataTable dt, DataRow row, TreeNode tNode)
         {
             DataRow[] rows = dt.Select("Parent_ID='" + row["Function_ID"] + "'", "Seq ASC");
-            TreeNode tNod;
+            TreeNode node;
             if (rows.Length > 0)
             {
-                tNod = new TreeNode();
-                tNod.Text = row["Name"].ToString().Trim();
-                tNod.Value = row["Function_ID"].ToString().Trim();
-                tNod.NavigateUrl = "";
-                tNod.Target = "node";
-                tNode.ChildNodes.Add(tNod);
+                node = new TreeNode();
+                node.Text = row["Name"].ToString().Trim();
+                node.Value = row["Function_ID"].ToString().Trim();
+                node.NavigateUrl = "";
+                node.Target = "node";
+                tNode.ChildNodes.Add(node);
                 foreach (DataRow childRow in rows)
                 {
-                    CreateSubMenu(dt, childRow, tNod);
+                    CreateSubMenu(dt, childRow, node);
                 }
                 return;
             }
             else
             {
-                tNod = new TreeNode();
-                tNod.Text = row["Name"].ToString().Trim();
-                tNod.Value = row["Function_ID"].ToString().Trim();
-                tNod.NavigateUrl = "";
-                tNod.Target = "function";
-                tNode.ChildNodes.Add(tNod);
+                node = new TreeNode();
+                node.Text = row["Name"].ToString().Trim();
+                node.Value = row["Function_ID"].ToString().Trim();
+                node.NavigateUrl = "";
+                node.Target = "function";
+                tNode.ChildNodes.Add(node);
             }
         }
 
@@ -430,23 +430,23 @@ namespace eAIWeb.Mobile
         {
             if (TreeView1.SelectedNode.Value != "0")
             {
-                int node1 = 0;
-                int node1seq = 0;
-                int _backnodeseq = 0;
+                int index = 0;
+                int nowseq = 0;
+                int preseq = 0;
                 string selectpath = TreeView1.SelectedNode.ValuePath;
                 for (int i = 0; i < TreeView1.SelectedNode.Parent.ChildNodes.Count; i++)
                 {
                     if (TreeView1.SelectedNode.Parent.ChildNodes[i].Value.Trim() == TreeView1.SelectedNode.Value.Trim())
                     {
-                        node1 = i;
+                        index = i;
                     }
                 }
-                if (node1 > 0)
+                if (index > 0)
                 {
-                    node1seq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[node1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    _backnodeseq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[node1 - 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    MenuPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[node1].Value.Trim(), _backnodeseq, TreeView1.SelectedNode.Parent.ChildNodes[node1 - 1].Value.Trim(), node1seq);
-                    txtSeq.Text = _backnodeseq.ToString();
+                    nowseq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    preseq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index - 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    MenuPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim(), preseq, TreeView1.SelectedNode.Parent.ChildNodes[index - 1].Value.Trim(), nowseq);
+                    txtSeq.Text = preseq.ToString();
                     CreateMenu();
                 }
                 btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", lbldelmsg.Text);
@@ -458,23 +458,23 @@ namespace eAIWeb.Mobile
         {
             if (TreeView1.SelectedNode.Value != "0")
             {
-                int node1 = 0;
-                int node1seq = 0;
-                int _backnodeseq = 0;
+                int index = 0;
+                int nowseq = 0;
+                int nextseq = 0;
                 string selectpath = TreeView1.SelectedNode.ValuePath;
                 for (int i = 0; i < TreeView1.SelectedNode.Parent.ChildNodes.Count; i++)
                 {
                     if (TreeView1.SelectedNode.Parent.ChildNodes[i].Value.Trim() == TreeView1.SelectedNode.Value.Trim())
                     {
-                        node1 = i;
+                        index = i;
                     }
                 }
-                if (node1 < TreeView1.SelectedNode.Parent.ChildNodes.Count - 1)
+                if (index < TreeView1.SelectedNode.Parent.ChildNodes.Count - 1)
                 {
-                    node1seq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[node1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    _backnodeseq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[node1 + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    MenuPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[node1].Value.Trim(), _backnodeseq, TreeView1.SelectedNode.Parent.ChildNodes[node1 + 1].Value.Trim(), node1seq);
-                    txtSeq.Text = _backnodeseq.ToString();
+                    nowseq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    nextseq = int.Parse(MenuPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    MenuPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim(), nextseq, TreeView1.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim(), nowseq);
+                    txtSeq.Text = nextseq.ToString();
                     CreateMenu();
                 }
                 btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", lbldelmsg.Text);

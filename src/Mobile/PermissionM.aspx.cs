@@ -693,14 +693,14 @@ namespace eAIWeb.Mobile
             useControl(false);
 
             ddlControl_IDf.Items.Clear();
-            DataTable dtuser = new DataTable();
-            dtuser.Columns.Add("Text");
-            dtuser.Columns.Add("Value");
-            DataRow dr = dtuser.NewRow();
+            DataTable dtNew = new DataTable();
+            dtNew.Columns.Add("Text");
+            dtNew.Columns.Add("Value");
+            DataRow dr = dtNew.NewRow();
             dr["Text"] = lstUser.SelectedItem.Text;
             dr["Value"] = lstUser.SelectedItem.Value;
-            dtuser.Rows.Add(dr);
-            ddlControl_IDf.DataSource = dtuser;
+            dtNew.Rows.Add(dr);
+            ddlControl_IDf.DataSource = dtNew;
             ddlControl_IDf.DataTextField = "Text";
             ddlControl_IDf.DataValueField = "Value";
             ddlControl_IDf.DataBind();

@@ -334,27 +334,27 @@ namespace eAIWeb.Sys
         {
             if (TreeView1.SelectedNode.Value != "0")//非ROOT
             {
-                int x = 0;
-                int seq1 = 0;
-                int seq2 = 0;
-                string treenode = TreeView1.SelectedNode.ValuePath;
+                int index = 0;
+                int nowseq = 0;
+                int preseq = 0;
+                string nodepath = TreeView1.SelectedNode.ValuePath;
                 for (int i = 0; i < TreeView1.SelectedNode.Parent.ChildNodes.Count; i++)
                 {
                     if (TreeView1.SelectedNode.Parent.ChildNodes[i].Value.Trim() == TreeView1.SelectedNode.Value.Trim())
                     {
-                        x = i;
+                        index = i;
                     }
                 }
-                if (x > 0)//此節點非第一筆可往上移
+                if (index > 0)//此節點非第一筆可往上移
                 {
-                    seq1 = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[x].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    seq2 = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[x - 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    sysGroupPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[x].Value.Trim(), seq2, TreeView1.SelectedNode.Parent.ChildNodes[x - 1].Value.Trim(), seq1);
-                    txtSeq.Text = seq2.ToString();
+                    nowseq = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    preseq = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index - 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    sysGroupPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim(), preseq, TreeView1.SelectedNode.Parent.ChildNodes[index - 1].Value.Trim(), nowseq);
+                    txtSeq.Text = preseq.ToString();
                     CreateMenu();
                 }
                 btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", lbldelmsg.Text);
-                TreeView1.FindNode(treenode).Select();
+                TreeView1.FindNode(nodepath).Select();
             }
         }
 
@@ -367,27 +367,27 @@ namespace eAIWeb.Sys
         {
             if (TreeView1.SelectedNode.Value != "0")//非ROOT
             {
-                int x = 0;
-                int seq1 = 0;
-                int seq2 = 0;
-                string treenode = TreeView1.SelectedNode.ValuePath;
+                int index = 0;
+                int nowseq = 0;
+                int nextseq = 0;
+                string nodepath = TreeView1.SelectedNode.ValuePath;
                 for (int i = 0; i < TreeView1.SelectedNode.Parent.ChildNodes.Count; i++)
                 {
                     if (TreeView1.SelectedNode.Parent.ChildNodes[i].Value.Trim() == TreeView1.SelectedNode.Value.Trim())
                     {
-                        x = i;
+                        index = i;
                     }
                 }
-                if (x < TreeView1.SelectedNode.Parent.ChildNodes.Count - 1)//此節點非最後一筆可往下移
+                if (index < TreeView1.SelectedNode.Parent.ChildNodes.Count - 1)//此節點非最後一筆可往下移
                 {
-                    seq1 = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[x].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    seq2 = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[x + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    sysGroupPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[x].Value.Trim(), seq2, TreeView1.SelectedNode.Parent.ChildNodes[x + 1].Value.Trim(), seq1);
-                    txtSeq.Text = seq2.ToString();
+                    nowseq = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    nextseq = int.Parse(sysGroupPO.GetNodeData(TreeView1.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    sysGroupPO.changnodeseq(TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim(), nextseq, TreeView1.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim(), nowseq);
+                    txtSeq.Text = nextseq.ToString();
                     CreateMenu();
                 }
                 btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", lbldelmsg.Text);
-                TreeView1.FindNode(treenode).Select();
+                TreeView1.FindNode(nodepath).Select();
             }
         }
 
@@ -453,17 +453,17 @@ namespace eAIWeb.Sys
         /// </summary>
         private void contralnouse()
         {
-            bool tftext = false;
+            bool enabled = false;
             txtGroup_ID.Text = "0";
-            txtGroup_ID.Enabled = tftext;
+            txtGroup_ID.Enabled = enabled;
             txtGroup_Name.Text = string.Empty;
-            txtGroup_Name.Enabled = tftext;
+            txtGroup_Name.Enabled = enabled;
             ddlParent_Group_ID.Text = string.Empty;
-            ddlParent_Group_ID.Enabled = tftext;
+            ddlParent_Group_ID.Enabled = enabled;
             txtLev.Text = string.Empty;
-            txtLev.Enabled = tftext;
+            txtLev.Enabled = enabled;
             txtSeq.Text = string.Empty;
-            txtSeq.Enabled = tftext;
+            txtSeq.Enabled = enabled;
             lblmsg.Text = string.Empty;
             TreeView1.FindNode("0").Select();
         }

@@ -92,18 +92,18 @@ namespace eAIWeb.Sys{
                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "script", string.Format("alert('{0}');", lblADParameterIsBlank.Text), true);
             }
         }
-        private void Control(bool display)
+        private void Control(bool enabled)
         {
-            txtWebSystemMail.Enabled = display ;
-            txtSystemMail.Enabled=display;
-            txtSMTP.Enabled=display;
-            cbEnableAuth.Enabled = display;
-            txtMailUser.Enabled=display;
-            txtMailPWD.Enabled=display;
-            btnSave.Enabled = display;
-            txtADDomain.Enabled = display;
-            txtADAccount.Enabled = display;
-            txtADPWD.Enabled = display;
+            txtWebSystemMail.Enabled = enabled ;
+            txtSystemMail.Enabled=enabled;
+            txtSMTP.Enabled=enabled;
+            cbEnableAuth.Enabled = enabled;
+            txtMailUser.Enabled=enabled;
+            txtMailPWD.Enabled=enabled;
+            btnSave.Enabled = enabled;
+            txtADDomain.Enabled = enabled;
+            txtADAccount.Enabled = enabled;
+            txtADPWD.Enabled = enabled;
 
         }
     }

@@ -485,24 +485,24 @@ namespace eAIWeb.Sys
 
             if (this.TreeView1.SelectedNode.Value != "0")
             {
-                int SeqA = 0;
-                int SeqB = 0;
-                int ParentSeq = 0;
+                int index = 0;
+                int nowseq = 0;
+                int preseq = 0;
                 string ValuePath = this.TreeView1.SelectedNode.ValuePath;
 
                 for (int i = 0; i < this.TreeView1.SelectedNode.Parent.ChildNodes.Count; i++)
                 {
                     if (this.TreeView1.SelectedNode.Parent.ChildNodes[i].Value.Trim() == this.TreeView1.SelectedNode.Value.Trim())
                     {
-                        SeqA = i;
+                        index = i;
                     }
                 }
-                if (SeqA > 0)
+                if (index > 0)
                 {
-                    SeqB = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    ParentSeq = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA - 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    sysMenuPO.changnodeseq(this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA].Value.Trim(), ParentSeq, this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA - 1].Value.Trim(), SeqB);
-                    this.txtSeq.Text = ParentSeq.ToString();
+                    nowseq = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    preseq = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[index - 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    sysMenuPO.changnodeseq(this.TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim(), preseq, this.TreeView1.SelectedNode.Parent.ChildNodes[index - 1].Value.Trim(), nowseq);
+                    this.txtSeq.Text = preseq.ToString();
                     CreateMenu();
                 }
                 this.btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", this.lbldelmsg.Text);
@@ -520,24 +520,24 @@ namespace eAIWeb.Sys
         {
             if (this.TreeView1.SelectedNode.Value != "0")
             {
-                int SeqA = 0;
-                int SeqB = 0;
-                int ParentSeq = 0;
+                int index = 0;
+                int nowseq = 0;
+                int nextseq = 0;
                 string ValuePath = this.TreeView1.SelectedNode.ValuePath;
 
                 for (int i = 0; i < this.TreeView1.SelectedNode.Parent.ChildNodes.Count; i++)
                 {
                     if (this.TreeView1.SelectedNode.Parent.ChildNodes[i].Value.Trim() == this.TreeView1.SelectedNode.Value.Trim())
                     {
-                        SeqA = i;
+                        index = i;
                     }
                 }
-                if (SeqA < (this.TreeView1.SelectedNode.Parent.ChildNodes.Count - 1))
+                if (index < (this.TreeView1.SelectedNode.Parent.ChildNodes.Count - 1))
                 {
-                    SeqB = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    ParentSeq = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    sysMenuPO.changnodeseq(this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA].Value.Trim(), ParentSeq, this.TreeView1.SelectedNode.Parent.ChildNodes[SeqA + 1].Value.Trim(), SeqB);
-                    this.txtSeq.Text = ParentSeq.ToString();
+                    nowseq = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    nextseq = int.Parse(sysMenuPO.GetNodeData(this.TreeView1.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    sysMenuPO.changnodeseq(this.TreeView1.SelectedNode.Parent.ChildNodes[index].Value.Trim(), nextseq, this.TreeView1.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim(), nowseq);
+                    this.txtSeq.Text = nextseq.ToString();
                     CreateMenu();
                 }
                 this.btnDel.OnClientClick = string.Format("if (confirm('{0}') == false) return false;", this.lbldelmsg.Text);
@@ -655,10 +655,10 @@ namespace eAIWeb.Sys
         #region btnLSave_Click
         protected void btnLSave_Click(object sender, EventArgs e)
         {
-            bool boolean = true;
+            bool valid = true;
             if (string.IsNullOrEmpty(this.txtTranslation.Text.Trim()))
             {
-                boolean = false;
+                valid = false;
                 this.lblTranslationerr.Visible = true;
             }
             else
@@ -666,7 +666,7 @@ namespace eAIWeb.Sys
                 this.lblTranslationerr.Visible = false;
             }
 
-            if (boolean)
+            if (valid)
             {
                 if (this.ddlCultureValue.Enabled)
                 {

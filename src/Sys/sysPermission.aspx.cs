@@ -293,49 +293,49 @@ namespace eAIWeb.Sys
             string fieldE = "_";
             if (drs.Length > 0)
             {
-                foreach (DataRow drs2 in drs)
+                foreach (DataRow dr in drs)
                 {
                     if (ddlControl_Typef.SelectedValue.Trim() == "U")
                     {
-                        if (drs2["Control_Type"].ToString().Trim() == "R")
+                        if (dr["Control_Type"].ToString().Trim() == "R")
                         {
                             fromrole = true;
                         }
-                        if (drs2["Control_Type"].ToString().Trim() == "G")
+                        if (dr["Control_Type"].ToString().Trim() == "G")
                         {
                             fromgroup = true;
                         }
                     }
 
                     if (ddlControl_Typef.SelectedValue.Trim() == "G" && ddlControl_IDf.SelectedValue.Trim()
-                        != drs2["Control_ID"].ToString().Trim())
+                        != dr["Control_ID"].ToString().Trim())
                     {
                         nodes.Checked = false;
                         nodes.ShowCheckBox = false;
-                        nodes.Text = string.Format("{0}({1})", nodes.Text, drs2["Group_Name"].ToString().Trim());
+                        nodes.Text = string.Format("{0}({1})", nodes.Text, dr["Group_Name"].ToString().Trim());
                     }
                     if (ddlControl_Typef.SelectedValue.Trim() == "R" && ddlControl_IDf.SelectedValue.Trim()
-                        != drs2["Control_ID"].ToString().Trim())
+                        != dr["Control_ID"].ToString().Trim())
                     {
                         nodes.Checked = false;
                         nodes.ShowCheckBox = false;
-                        nodes.Text = string.Format("{0}({1})", nodes.Text, drs2["Role_Name"].ToString().Trim());
+                        nodes.Text = string.Format("{0}({1})", nodes.Text, dr["Role_Name"].ToString().Trim());
                     }
 
 
-                    if ((bool)drs2["New_Flag"])
+                    if ((bool)dr["New_Flag"])
                     {
                         fieldN = "N";
                     }
-                    if ((bool)drs2["Delete_Flag"])
+                    if ((bool)dr["Delete_Flag"])
                     {
                         fieldD = "D";
                     }
-                    if ((bool)drs2["Modify_Flag"])
+                    if ((bool)dr["Modify_Flag"])
                     {
                         fieldM = "U";
                     }
-                    if ((bool)drs2["Export_Flag"])
+                    if ((bool)dr["Export_Flag"])
                     {
                         fieldE = "E";
                     }
@@ -1015,9 +1015,9 @@ namespace eAIWeb.Sys
 
         private void checkLeftandreightNode()
         {
-            foreach (TreeNode TreeNode1 in TreeMenu.Nodes[0].ChildNodes)
+            foreach (TreeNode node in TreeMenu.Nodes[0].ChildNodes)
             {
-                PrecheckLeftandreightNode(TreeNode1);
+                PrecheckLeftandreightNode(node);
             }
         }
 

@@ -178,8 +178,8 @@ namespace eAIWeb.Sys{
                 node.NavigateUrl = "";
                 node.Target = "node";
                 tNode.ChildNodes.Add(node);
-                foreach (DataRow sqlRow in rows){
-                    CreateSubRoleMenu(dt, sqlRow, node);
+                foreach (DataRow childRow in rows){
+                    CreateSubRoleMenu(dt, childRow, node);
                 }
             }
             else{
@@ -239,8 +239,8 @@ namespace eAIWeb.Sys{
                 node.ShowCheckBox = true;
                 node.Checked = false;
                 tNode.ChildNodes.Add(node);
-                foreach (DataRow sqlRow in rows){
-                    CreateSubMenu(dt, sqlRow, node);
+                foreach (DataRow childRow in rows){
+                    CreateSubMenu(dt, childRow, node);
                 }
             }
             else{
@@ -572,7 +572,7 @@ namespace eAIWeb.Sys{
         protected void btnUp_Click(object sender, EventArgs e){  //上
             if (TreeRole.SelectedNode.Value != "0")
             {
-                int count = 0;
+                int index = 0;
                 int nowseq=0;
                 int preseq = 0;
                 string nodepath = TreeRole.SelectedNode.ValuePath;//以為節點是Value值相比較！
@@ -581,15 +581,15 @@ namespace eAIWeb.Sys{
                 {
                     if (TreeRole.SelectedNode.Parent.ChildNodes[i].Value.Trim() == TreeRole.SelectedNode.Value.Trim())
                     {
-                        count = i;//該節點再上層父節點的第幾個節點
+                        index = i;//該節點再上層父節點的第幾個節點
                     }
                 }
                 //再做動作
-                if (count > 0)
+                if (index > 0)
                 {
-                    nowseq=int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[count].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    preseq=int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[count-1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    sysRolePO.changnodeseq(TreeRole.SelectedNode.Parent.ChildNodes[count].Value.Trim(), preseq, TreeRole.SelectedNode.Parent.ChildNodes[count-1].Value.Trim(), nowseq);
+                    nowseq=int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    preseq=int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[index-1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    sysRolePO.changnodeseq(TreeRole.SelectedNode.Parent.ChildNodes[index].Value.Trim(), preseq, TreeRole.SelectedNode.Parent.ChildNodes[index-1].Value.Trim(), nowseq);
                     txtSeq.Text = preseq.ToString();
                     CreateTreeRoleMenu();
                 }
@@ -600,7 +600,7 @@ namespace eAIWeb.Sys{
         protected void btnDown_Click(object sender, EventArgs e){  //下
             if (TreeRole.SelectedNode.Value != "0")
             {                
-                int count = 0;
+                int index = 0;
                 int nowseq = 0;
                 int nextseq = 0;
                 string nodepath = TreeRole.SelectedNode.ValuePath;//以為節點是Value值相比較！
@@ -609,15 +609,15 @@ namespace eAIWeb.Sys{
                 {
                     if (TreeRole.SelectedNode.Parent.ChildNodes[i].Value.Trim() == TreeRole.SelectedNode.Value.Trim())
                     {
-                        count = i;//該節點再上層父節點的第幾個節點
+                        index = i;//該節點再上層父節點的第幾個節點
                     }
                 }
                 //再做動作
-                if (count < (TreeRole.SelectedNode.Parent.ChildNodes.Count - 1))
+                if (index < (TreeRole.SelectedNode.Parent.ChildNodes.Count - 1))
                 {
-                    nowseq = int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[count].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    nextseq = int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[count + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
-                    sysRolePO.changnodeseq(TreeRole.SelectedNode.Parent.ChildNodes[count].Value.Trim(), nextseq, TreeRole.SelectedNode.Parent.ChildNodes[count+1].Value.Trim(), nowseq);
+                    nowseq = int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[index].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    nextseq = int.Parse(sysRolePO.GetNodeData(TreeRole.SelectedNode.Parent.ChildNodes[index + 1].Value.Trim()).Rows[0]["Seq"].ToString().Trim());
+                    sysRolePO.changnodeseq(TreeRole.SelectedNode.Parent.ChildNodes[index].Value.Trim(), nextseq, TreeRole.SelectedNode.Parent.ChildNodes[index+1].Value.Trim(), nowseq);
                     txtSeq.Text = nextseq.ToString();
                     CreateTreeRoleMenu();
                 }

@@ -120,12 +120,12 @@ namespace eAIWeb.BO.PO
 
 			DB.BeginTransaction();
 
-			foreach (string cultureValue in cutData)
+			foreach (string culture in cutData)
 			{
-				if (!string.IsNullOrEmpty(cultureValue))
+				if (!string.IsNullOrEmpty(culture))
 				{
 					DB.ClearParameter();
-					DB.AddParameter("@CultureValue", cultureValue);
+					DB.AddParameter("@CultureValue", culture);
 					DB.ExecuteNonQuery(sql);
 				}
 			}
@@ -146,13 +146,13 @@ namespace eAIWeb.BO.PO
 
 			DB.BeginTransaction();
 
-			foreach (string cultureValue in cutData)
+			foreach (string culture in cutData)
 			{
-				if (!string.IsNullOrEmpty(cultureValue))
+				if (!string.IsNullOrEmpty(culture))
 				{
 					DB.ClearParameter();
 					DB.AddParameter("@KeyValue", KeyValue);
-					DB.AddParameter("@CultureValue", cultureValue);
+					DB.AddParameter("@CultureValue", culture);
 					DB.ExecuteNonQuery(sql);
 				}
 			}
